@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class LeaderboardsCoordinator : MonoBehaviour
+{
+	
+	void Start()
+	{
+		
+	}
+	
+	void Update ()
+	{
+		
+	}
+}

@@ -1,0 +1,51 @@
+using UnityEngine;
+
+/// <summary>
+/// Fails on the first collision with anything but a speed booster; completed stays false, so it
+/// only succeeds if stopped from outside.
+/// </summary>
+public class SideMissionNoBlocks : SideMission
+{
+	public void Error(Notification n)
+	{
+		EntityController energy = n.Publisher as EntityController;
+		
+		if (energy == null)
+		{
+			return;	
+		}
+		
+		EntityController.EnergyTypes effectType = energy.EnergyType;
+		
+		if (effectType == EntityController.EnergyTypes.SpeedBooster)
+		{
+			return;
+		}
+		
+		this.StopBehaviour();
+	}
+	
+	protected override void EvaluateReward()
+	{
+		// 10000 per flying phase played, capped at 50000; zero phases give no reward.
+		this.reward = 10000 * GameplayController.SharedInstance.PlaythroughFlyingPhaseTimes;
+		this.reward = Mathf.Clamp(reward, 0, 50000);
+		
+		base.EvaluateReward();
+	}
+	
+	protected override void FormatBriefingString()
+	{
+		this.briefing = Localization.Get("ingame_sidemission_noblocks");
+	}
+	
+	protected override void BeginListeningToEvents ()
+	{
+		NotificationCenter.DefaultCenter.AddSubscriber(EntityController.EntityDidCollideWithPlayerNotification, this, "Error");
+	}
+	
+	protected override void EndListeningToEvents ()
+	{
+		NotificationCenter.DefaultCenter.RemoveSubscriber(EntityController.EntityDidCollideWithPlayerNotification, this, "Error");
+	}
+}
