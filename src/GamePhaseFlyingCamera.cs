@@ -163,7 +163,7 @@ public class GamePhaseFlyingCamera: MonoBehaviour
 			EntityController.EnergyTypes entityType = entity.EnergyType;
 			if (gameMode == AppManager.GameModes.Survival)
 			{
-				if (entityType != EntityController.EnergyTypes.None)
+				if (entityType != EntityController.EnergyTypes.Generic)
 				{
 					bool isPositive = GameplayController.SharedInstance.ShieldController.IsPositiveMode;
 					mainColorIsCompatible = (isPositive && entityType == EntityController.EnergyTypes.TypeB) || (!isPositive && entityType == EntityController.EnergyTypes.TypeA);

@@ -531,7 +531,7 @@ public class GameplayController : MonoBehaviour
         }
         else
         {
-            if (type != EntityController.EnergyTypes.None)
+            if (type != EntityController.EnergyTypes.Generic)
             {
                 bool mode = shieldController.IsPositiveMode;
                 // A colored energy counts as an obstacle when it does not match the shield mode: a

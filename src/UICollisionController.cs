@@ -44,11 +44,11 @@ public class UICollisionController : MonoBehaviour {
 
                 var gameplayController = GameplayController.SharedInstance;
 
-                if (gameMode == AppManager.GameModes.Standard) {
+                if (gameMode == AppManager.GameModes.Survival) {
                     var shield = gameplayController.ShieldController;
 
                     var entityEnergyType = entity.EnergyType;
-                    if (entityEnergyType != EntityController.EnergyTypes.TypeC) {
+                    if (entityEnergyType != EntityController.EnergyTypes.Generic) {
                         var isPositiveMode = shield.IsPositiveMode;
 
                         flag = ((isPositiveMode && entityEnergyType == EntityController.EnergyTypes.TypeB) ||

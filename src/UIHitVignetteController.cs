@@ -56,13 +56,13 @@ public class UIHitVignetteController : MonoBehaviour
 
                 GameplayController gameplayController = GameplayController.SharedInstance;
                 AppManager.GameModes gameMode = AppManager.DefaultManager.CurrentGameMode;
-                if (gameMode == AppManager.GameModes.FlyingPhase)
+                if (gameMode == AppManager.GameModes.Survival)
                 {
                     ShieldController shieldController = gameplayController.ShieldController;
                     bool isPositive = shieldController.IsPositiveMode;
 
                     GameConfig gameConfig = GameConfig.SharedInstance;
-                    // In the flying phase the flash takes the shield colour for its current mode,
+                    // In Survival the flash takes the shield colour for its current mode,
                     // unless the hitting entity's type overrides it below.
                     vignetteColor = gameConfig.GetShieldColor(isPositive);
 

@@ -228,7 +228,7 @@ public class UserProfile
 	
 	public void SetAchievementStatus(Achievement status)
 	{
-		if (status == null || status.ID <= Achievement.Type.None || status.ID >= Achievement.Type.count) return;
+		if (status == null || status.ID <= Achievement.Type.None || status.ID >= Achievement.Type.Length) return;
 		
 	    foreach (Achievement record in Achievements)
 	    {
@@ -251,7 +251,7 @@ public class UserProfile
 	
 	public Achievement GetAchievementStatus(Achievement.Type ID)
 	{
-		if (ID <= Achievement.Type.None || ID >= Achievement.Type.count) return null;
+		if (ID <= Achievement.Type.None || ID >= Achievement.Type.Length) return null;
 		
 		foreach (Achievement a in Achievements)
 		{
@@ -264,7 +264,7 @@ public class UserProfile
 
 	public Achievement 	GetAchievementStatus(Achievement status)
 	{
-		if (status == null || status.ID <= Achievement.Type.None || status.ID >= Achievement.Type.count) return null;
+		if (status == null || status.ID <= Achievement.Type.None || status.ID >= Achievement.Type.Length) return null;
 		
 	    Achievement ret = GetAchievementStatus(status.ID);
 		//better to return default, otherwise we may end up with a totally negative achievement object!

@@ -938,7 +938,7 @@ public class UserProfilesCoordinator : MonoBehaviour {
 			
 			
 			int id = Convert.ToInt32(idTmp);
-			if (id <= (int)Achievement.Type.ACHIEVEMENT_NONE || id >= (int)Achievement.Type.ACHIEVEMENT_LAST) {
+			if (id <= (int)Achievement.Type.None || id >= (int)Achievement.Type.Length) {
 				continue;
 			}
 			

@@ -1,0 +1,178 @@
+// The host's typed commands: what a player sees (screen) and does (click, type, toggle, tap, tilt,
+// back, scan), and the passing of time (wait). Each action is followed by SettleSeconds of frames.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GameConsole
+{
+	public const float SettleSeconds = 1f;
+	public const string Help = "screen | click <name> | type <name> <text> | toggle <name> | tap <x> <y> | tilt <x> | back | scan <text> | wait <seconds> | quit";
+
+	/// <summary>A fresh engine with the game's scenes registered and the menu loaded.</summary>
+	public static GameConsole Start()
+	{
+		Engine.Reset();
+		PlayerPrefs.Reload();
+		Scenes.Register();
+		Engine.LoadScene(Scenes.MainMenu, false);
+		GameConsole console = new GameConsole();
+		Engine.Run(SettleSeconds);
+		return console;
+	}
+
+	public string Execute(string line)
+	{
+		string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return "";
+		string arg = words.Length > 1 ? words[1] : null;
+		string rest = words.Length > 2 ? words[2] : "";
+		try
+		{
+			switch (words[0])
+			{
+				case "screen": return Screen();
+				case "wait": Engine.Run(Number(arg)); return "";
+				case "quit": Application.Quit(); return "";
+				case "click": return Act(() => Find<Selectable>(arg, true) is Button ? Click((Button)Find<Selectable>(arg, true)) : "no button " + arg);
+				case "type":
+					return Act(() =>
+					{
+						InputField field = Find<Selectable>(arg, true) as InputField;
+						if (field == null) return "no field " + arg;
+						field.text = rest;
+						field.onEndEdit.Invoke(field.text);
+						return "";
+					});
+				case "toggle":
+					return Act(() =>
+					{
+						Toggle toggle = Find<Selectable>(arg, true) as Toggle;
+						if (toggle == null) return "no toggle " + arg;
+						toggle.isOn = !toggle.isOn;
+						return "";
+					});
+				case "tap":
+					return Act(() => { TapRecognizer.Tap(new Vector2(Number(arg), Number(rest))); return ""; });
+				case "tilt":
+					return Act(() => { Input.SetAcceleration(new Vector3(Number(arg), 0f, 0f)); Input.SetAxis("Horizontal", Number(arg)); return ""; });
+				case "back": return Act(() => { Input.PressKey(KeyCode.Escape); return ""; });
+				case "scan": return Act(() => NativeDevice.Scan((arg + " " + rest).Trim()) ? "" : "no scan was asked for");
+				default: return "unknown command: " + words[0] + "\n" + Help;
+			}
+		}
+		catch (FormatException)
+		{
+			return "bad number in: " + line;
+		}
+	}
+
+	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+	static string Act(Func<string> action)
+	{
+		string result = action();
+		Engine.Run(SettleSeconds);
+		return result;
+	}
+
+	static string Click(Button button)
+	{
+		button.onClick.Invoke();
+		return "";
+	}
+
+	#region What is shown
+	/// <summary>Shown: active, enabled, and not faded out by a canvas group or a disabled canvas.</summary>
+	public static bool IsShown(Component c)
+	{
+		if (c == null || !c.gameObject.activeInHierarchy) return false;
+		if (c is Behaviour && !((Behaviour)c).enabled) return false;
+		for (Transform t = c.transform; t != null; t = t.parent)
+		{
+			CanvasGroup group = t.GetComponent<CanvasGroup>();
+			if (group != null && group.alpha < 0.01f) return false;
+			Canvas canvas = t.GetComponent<Canvas>();
+			if (canvas != null && !canvas.enabled) return false;
+		}
+		return true;
+	}
+
+	/// <summary>Takes clicks: shown, interactable, and no disabled raycaster or blocking group above.</summary>
+	public static bool IsClickable(Selectable s)
+	{
+		if (!IsShown(s) || !s.IsInteractable()) return false;
+		for (Transform t = s.transform; t != null; t = t.parent)
+		{
+			GraphicRaycaster raycaster = t.GetComponent<GraphicRaycaster>();
+			if (raycaster != null && !raycaster.enabled) return false;
+			CanvasGroup group = t.GetComponent<CanvasGroup>();
+			if (group != null && !group.blocksRaycasts) return false;
+		}
+		return true;
+	}
+
+	/// <summary>The shown (and, if asked, clickable) component of type T on an object of that name.</summary>
+	public static T Find<T>(string name, bool clickable) where T : Component
+	{
+		foreach (GameObject go in Roots().SelectMany(r => r.GetComponentsInChildren<Transform>(false)).Select(t => t.gameObject))
+		{
+			if (go.name != name) continue;
+			T c = go.GetComponent<T>();
+			if (c != null && IsShown(c) && (!clickable || !(c is Selectable) || IsClickable(c as Selectable))) return c;
+		}
+		return null;
+	}
+
+	static IEnumerable<GameObject> Roots()
+	{
+		return UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.parent == null).Select(t => t.gameObject);
+	}
+
+	public static string Screen()
+	{
+		StringBuilder b = new StringBuilder();
+		foreach (GameObject root in Roots()) Describe(root.transform, b);
+		return b.ToString().TrimEnd('\n');
+	}
+
+	static string LabelOf(Component c)
+	{
+		Text t = c.GetComponentsInChildren<Text>(false).FirstOrDefault(IsShown);
+		return t != null ? t.text : "";
+	}
+
+	static void Describe(Transform t, StringBuilder b)
+	{
+		if (!t.gameObject.activeInHierarchy) return;
+		Button button = t.GetComponent<Button>();
+		InputField field = t.GetComponent<InputField>();
+		Toggle toggle = t.GetComponent<Toggle>();
+		if (button != null && IsShown(button))
+		{
+			b.Append("button ").Append(t.name).Append(": ").Append(LabelOf(button)).Append(IsClickable(button) ? "" : " (disabled)").Append('\n');
+			return;
+		}
+		if (field != null && IsShown(field))
+		{
+			string text = field.contentType == InputField.ContentType.Password ? new string('*', field.text.Length) : field.text;
+			b.Append("field ").Append(t.name).Append(": ").Append(text.Length > 0 ? text : "<" + LabelOf(field) + ">").Append(IsClickable(field) ? "" : " (disabled)").Append('\n');
+			return;
+		}
+		if (toggle != null && IsShown(toggle))
+		{
+			b.Append("toggle ").Append(t.name).Append(": ").Append(toggle.isOn ? "[x] " : "[ ] ").Append(LabelOf(toggle)).Append(IsClickable(toggle) ? "" : " (disabled)").Append('\n');
+			return;
+		}
+		Text label = t.GetComponent<Text>();
+		if (label != null && IsShown(label) && label.text.Length > 0) b.Append("text ").Append(t.name).Append(": ").Append(label.text.Replace("\n", " / ")).Append('\n');
+		Image image = t.GetComponent<Image>();
+		if (image != null && IsShown(image) && image.fillAmount < 1f) b.Append("bar ").Append(t.name).Append(": ").Append(Mathf.RoundToInt(image.fillAmount * 100)).Append("%\n");
+		foreach (Transform child in t) Describe(child, b);
+	}
+	#endregion
+}
