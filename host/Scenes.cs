@@ -6,10 +6,26 @@ using static SceneKit;
 public static class Scenes
 {
 	public const string MainMenu = "mainmenu";
+	public const string Loading = "loading";
+	public const string Gameplay = "gameplay";
 
 	public static void Register()
 	{
 		Engine.RegisterScene(MainMenu, BuildMainMenu);
+		Engine.RegisterScene(Loading, BuildLoading);
+	}
+
+	/// <summary>A loading screen that adds the gameplay scene, then goes.</summary>
+	static void BuildLoading()
+	{
+		GameObject canvas = UI("Loading", null, typeof(Canvas), typeof(CanvasGroup));
+		Label(canvas, "LoadingText", "loading");
+		RunSceneWithDelay run = canvas.AddComponent<RunSceneWithDelay>();
+		run.delay = 1f;
+		run.sceneName = Gameplay;
+		run.additive = true;
+		run.rootObject = canvas;
+		run.canvasGroup = canvas.GetComponent<CanvasGroup>();
 	}
 
 	static void BuildMainMenu()

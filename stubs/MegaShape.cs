@@ -94,12 +94,6 @@ public class MegaSpline
 		tangent = BezierTangent(s, t);
 		return Bezier(s, t);
 	}
-
-	public Vector3 Interpolate(float alpha)
-	{
-		Vector3 tangent;
-		return Interpolate(alpha, out tangent);
-	}
 }
 
 public class MegaShape : MonoBehaviour

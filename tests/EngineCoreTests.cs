@@ -88,9 +88,3 @@ public class EngineCoreTests
 		Assert.Equal(1, probe.hits);
 	}
 }
-
-public class Probe : MonoBehaviour
-{
-	public int hits;
-	void Hit() { hits++; }
-}

@@ -48,16 +48,16 @@ namespace UnityEngine
 		public static T Build<T>(Func<T> build)
 		{
 			buildDepth++;
-			int first = objects.Count;
 			T result;
 			try { result = build(); }
 			finally { buildDepth--; }
 			if (buildDepth == 0)
-				foreach (GameObject go in objects.Skip(first).ToArray())
-				{
-					go.deferred = false;
-					if (go.transform.parent == null) RefreshTree(go);
-				}
+			{
+				HashSet<GameObject> built = new HashSet<GameObject>(objects.Where(o => o.deferred));
+				foreach (GameObject go in built) go.deferred = false;
+				foreach (GameObject go in built.ToArray())
+					if (go.transform.parent == null || !built.Contains(go.transform.parent.gameObject)) RefreshTree(go);
+			}
 			return result;
 		}
 		public static void Build(Action build) { Build<object>(() => { build(); return null; }); }
