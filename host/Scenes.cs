@@ -11,7 +11,7 @@ public static class Scenes
 
 	public static void Register()
 	{
-		Engine.RegisterScene(MainMenu, BuildMainMenu);
+		Engine.RegisterScene(MainMenu, MenuScene.Build);
 		Engine.RegisterScene(Loading, BuildLoading);
 	}
 
@@ -26,24 +26,5 @@ public static class Scenes
 		run.additive = true;
 		run.rootObject = canvas;
 		run.canvasGroup = canvas.GetComponent<CanvasGroup>();
-	}
-
-	static void BuildMainMenu()
-	{
-		Node("Default AppManager", null, typeof(AppManager))
-			.GetComponent<AppManager>().Set("startingMenuState", UIMenuCoordinator.StateNames.Titlescreen);
-
-		GameObject canvas = UI("UIMenuCoordinator", null, typeof(Canvas), typeof(GraphicRaycaster));
-		UIMenuCoordinator coordinator = canvas.AddComponent<UIMenuCoordinator>();
-
-		GameObject title = UI("UITitlescreen", canvas);
-		UIMenuTitlescreenController titleController = title.AddComponent<UIMenuTitlescreenController>();
-		Label(title, "Title", "title_game");
-		Button(title, "StartButton", "title_tap_to_start", titleController, "StartButtonWasPressed");
-
-		coordinator.Set("uiViews", new[]
-		{
-			new UIMenuStateView { name = UIMenuCoordinator.StateNames.Titlescreen, rootViewObject = title },
-		});
 	}
 }

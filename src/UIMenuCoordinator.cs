@@ -660,7 +660,7 @@ public class UIMenuCoordinator : MonoBehaviour
     public void ConfirmButtonPressed()
     {
         Unsubscribe(UIAlertController.AlertButtonWasPressedNotification, "ConfirmButtonPressed");
-        Unsubscribe(UIAlertController.AlertButtonTwoWasPressedNotification, "OKButtonPressed");
+        Unsubscribe(UIAlertController.AlertButtonTwoWasPressedNotification, "CancelButtonPressed");
 
         PresetAlertWithStyle(UIAlertController.Style.InfoView, string.Empty, "popup_confirmationsent", "popup_button_goback");
         Subscribe(UIAlertController.AlertButtonWasPressedNotification, "OKButtonPressed");

@@ -23,13 +23,14 @@ namespace UnityEngine.Events
 		public int intArgument;
 		public float floatArgument;
 		public bool boolArgument;
-		public int argumentKind;   // 0 string, 1 int, 2 float, 3 bool
+		public Object objectArgument;
+		public int argumentKind;   // 0 string, 1 int, 2 float, 3 bool, 4 object
 
 		internal object Argument
 		{
 			get
 			{
-				switch (argumentKind) { case 1: return intArgument; case 2: return floatArgument; case 3: return boolArgument; default: return stringArgument; }
+				switch (argumentKind) { case 1: return intArgument; case 2: return floatArgument; case 3: return boolArgument; case 4: return objectArgument; default: return stringArgument; }
 			}
 		}
 	}
@@ -44,13 +45,14 @@ namespace UnityEngine.Events
 		{
 			m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
 		}
-		/// <summary>Scene data: a listener called with a fixed argument (string, int, float or bool).</summary>
+		/// <summary>Scene data: a listener called with a fixed argument (string, int, float, bool or object).</summary>
 		public void AddPersistentListener(Object target, string methodName, object argument)
 		{
 			PersistentCall call = new PersistentCall { target = target, methodName = methodName, hasArgument = true };
 			if (argument is int) { call.argumentKind = 1; call.intArgument = (int)argument; }
 			else if (argument is float) { call.argumentKind = 2; call.floatArgument = (float)argument; }
 			else if (argument is bool) { call.argumentKind = 3; call.boolArgument = (bool)argument; }
+			else if (argument is Object) { call.argumentKind = 4; call.objectArgument = (Object)argument; }
 			else call.stringArgument = (string)argument;
 			m_PersistentCalls.Add(call);
 		}

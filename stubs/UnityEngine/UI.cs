@@ -52,7 +52,8 @@ namespace UnityEngine.UI
 	public class Graphic : Behaviour
 	{
 		[SerializeField] Color m_Color = Color.white;
-		public Material material;
+		[SerializeField] Material m_Material;
+		public Material material { get { return m_Material ?? (m_Material = new Material()); } set { m_Material = value; } }
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
