@@ -56,7 +56,7 @@ public class JSONObject
 		get { return valid && element.ValueKind == JsonValueKind.Array; }
 	}
 
-	public bool IsObject
+	bool IsObject
 	{
 		get { return valid && element.ValueKind == JsonValueKind.Object; }
 	}
@@ -104,10 +104,5 @@ public class JSONObject
 			return false;
 		value = child.ValueKind == JsonValueKind.String ? child.GetString() : child.GetRawText();
 		return true;
-	}
-
-	public override string ToString()
-	{
-		return valid ? element.GetRawText() : string.Empty;
 	}
 }

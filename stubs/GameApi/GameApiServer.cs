@@ -26,9 +26,6 @@ using System.Threading;
 
 public class GameApiServer : IDisposable
 {
-	public const string UrlVariable = "ARCADE_API_URL";
-	public const string PublicHost = "http://api.arcadegame.example";
-
 	// The message texts the game compares (src/Constants.cs, JSONFieldValue), and two of our own.
 	public const string AlreadyInUse = "Email Already in Use";
 	public const string NickInUse = "Nickname Already in Use";
@@ -54,7 +51,6 @@ public class GameApiServer : IDisposable
 	private readonly object gate = new object();
 	private readonly List<User> users = new List<User>();
 	private readonly Dictionary<string, User> tokens = new Dictionary<string, User>();
-	private readonly Dictionary<string, int> requestCounts = new Dictionary<string, int>();
 	private readonly int requestedPort;
 	private long scoreSequence;
 	private HttpListener listener;
@@ -127,14 +123,6 @@ public class GameApiServer : IDisposable
 	{
 		lock (gate)
 			return FindByMail(mail)?.ResentMails ?? 0;
-	}
-
-	// How many requests reached an endpoint, named as in the URL after "/API/"
-	// (e.g. "userLogin", "scripts/high_score_updater.php"); unknown names count too.
-	public int RequestCount(string endpoint)
-	{
-		lock (gate)
-			return requestCounts.GetValueOrDefault(endpoint);
 	}
 
 	private static int FreePort()
@@ -214,7 +202,6 @@ public class GameApiServer : IDisposable
 	// Runs under the lock. Null (404) for an unknown endpoint.
 	private JsonObject Answer(string endpoint, Dictionary<string, string> f)
 	{
-		requestCounts[endpoint] = requestCounts.GetValueOrDefault(endpoint) + 1;
 		switch (endpoint)
 		{
 			case "registerUser": return Register(f, false);

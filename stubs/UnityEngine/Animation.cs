@@ -36,7 +36,6 @@ namespace UnityEngine
 		void OnEnable() { animators.Add(this); }
 		void OnDisable() { animators.Remove(this); }
 
-		public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
 		public void SetBool(string name, bool value)
 		{
 			bools[name] = value;
@@ -52,8 +51,6 @@ namespace UnityEngine
 			foreach (AnimatorClip clip in clips)
 				if (clip.startParameter == name) playing[clip] = 0f;
 		}
-		/// <summary>The names of the clips playing now.</summary>
-		public IEnumerable<string> PlayingClips { get { foreach (AnimatorClip c in playing.Keys) yield return c.name; } }
 
 		internal static void StepAll()
 		{

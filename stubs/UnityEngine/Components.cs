@@ -91,8 +91,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		/// <summary>The enabled camera tagged MainCamera.</summary>
@@ -117,17 +115,11 @@ namespace UnityEngine
 			if (Mathf.Abs(p.z) < 1e-6f) return new Vector3(0.5f, 0.5f, p.z);
 			return new Vector3(0.5f + p.x / (p.z * t * aspect) * 0.5f, 0.5f + p.y / (p.z * t) * 0.5f, p.z);
 		}
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			Vector3 v = WorldToViewportPoint(position);
-			return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z);
-		}
 	}
 
 	public class Light : Behaviour
 	{
 		public Color color = Color.white;
-		public float intensity = 1f;
 	}
 	public class LensFlare : Behaviour { }
 	public class AudioListener : Behaviour { }
@@ -165,11 +157,9 @@ namespace UnityEngine
 		public Color startColor = Color.white;
 		public bool playOnAwake = true;
 		[NonSerialized] bool playing;
-		[NonSerialized] int particles;
 		public bool isPlaying { get { return playing; } }
-		public int particleCount { get { return particles; } }
-		public void Play() { playing = true; particles = 1; }
+		public void Play() { playing = true; }
 		public void Stop() { playing = false; }
-		public void Clear() { particles = 0; }
+		public void Clear() { }
 	}
 }

@@ -26,7 +26,7 @@ namespace UnityEngine
 		public static string LoadedLevelName { get; private set; }
 		public static bool QuitRequested { get; internal set; }
 
-		class InvokeEntry { public MonoBehaviour target; public string method; public float due, repeat; }
+		class InvokeEntry { public MonoBehaviour target; public string method; public float due; }
 
 		internal static void Register(GameObject go) { if (!go.isAsset) objects.Add(go); }
 		internal static IEnumerable<GameObject> SceneObjects() { return objects.Where(o => !o.destroyed).ToArray(); }
@@ -72,7 +72,6 @@ namespace UnityEngine
 		}
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
-		public static bool HasScene(string name) { return scenes.ContainsKey(name); }
 
 		internal static void RequestLoad(string name, bool additive)
 		{
@@ -89,13 +88,11 @@ namespace UnityEngine
 				foreach (GameObject go in SceneObjects().ToArray())
 					if (go.transform.parent == null && !go.keepOnLoad) DestroyNow(go);
 				LoadedLevelName = name;
-				Time.levelLoadTime = Time.time;
 			}
 			Build(scenes[name]);
 		}
 
 		#region Lifecycle
-		static readonly Dictionary<Type, Dictionary<string, MethodInfo>> lifecycle = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
 		static void CallLifecycle(Behaviour b, string method)
 		{
@@ -277,9 +274,9 @@ namespace UnityEngine
 		#endregion
 
 		#region Invoke
-		internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+		internal static void AddInvoke(MonoBehaviour target, string method, float time)
 		{
-			invokes.Add(new InvokeEntry { target = target, method = method, due = Time.time + time, repeat = repeat });
+			invokes.Add(new InvokeEntry { target = target, method = method, due = Time.time + time });
 		}
 		internal static void CancelInvokes(MonoBehaviour target, string method)
 		{
@@ -294,8 +291,8 @@ namespace UnityEngine
 			foreach (InvokeEntry i in invokes.OrderBy(x => x.due).ToArray())
 			{
 				if (!invokes.Contains(i) || i.due > Time.time) continue;
-				if (i.repeat > 0) i.due += i.repeat; else invokes.Remove(i);
-				if (Object.IsNull(i.target)) { invokes.Remove(i); continue; }
+				invokes.Remove(i);
+				if (Object.IsNull(i.target)) continue;
 				Messages.Call(i.target, i.method, null, false);
 			}
 		}

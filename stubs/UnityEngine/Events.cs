@@ -56,9 +56,6 @@ namespace UnityEngine.Events
 			else call.stringArgument = (string)argument;
 			m_PersistentCalls.Add(call);
 		}
-		public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-		public string GetPersistentMethodName(int index) { return m_PersistentCalls[index].methodName; }
-		public Object GetPersistentTarget(int index) { return m_PersistentCalls[index].target; }
 
 		protected void InvokePersistent(object[] args)
 		{

@@ -18,14 +18,10 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale = 1f;
-		public static float fixedDeltaTime = 0.02f;
-		internal static float levelLoadTime;
 
-		internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0; frameCount = 0; timeScale = 1f; }
+		internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1f; }
 		internal static void Advance(float dt)
 		{
 			frameCount++;
@@ -52,7 +48,6 @@ namespace UnityEngine
 	{
 		// The game is a phone game: the stand-in plays the Android device it runs on.
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isMobilePlatform { get { return true; } }
 
 		/// <summary>From the environment's language (LANGUAGE, LC_ALL, LC_MESSAGES, LANG), as a device reports its own.</summary>
 		public static SystemLanguage systemLanguage
@@ -76,19 +71,16 @@ namespace UnityEngine
 		public static void LoadLevelAdditive(string name) { Engine.RequestLoad(name, true); }
 		public static void OpenURL(string url) { Console.Out.WriteLine("[OpenURL] " + url); }
 		public static void Quit() { Engine.QuitRequested = true; }
-		public static string persistentDataPath { get { return PlayerPrefs.Folder; } }
 	}
 
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static int downFrame = -1;
 
 		public static Vector3 acceleration { get; private set; }
 		public static bool GetKeyDown(KeyCode key) { return downFrame == Time.frameCount && down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return held.Contains(key) || GetKeyDown(key); }
 		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
 
 		/// <summary>Host: the key goes down during the next frame.</summary>
@@ -101,7 +93,7 @@ namespace UnityEngine
 		/// <summary>Host: sets an axis (keys or stick), or the device's tilt.</summary>
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 		public static void SetAcceleration(Vector3 value) { acceleration = value; }
-		internal static void Reset() { down.Clear(); held.Clear(); axes.Clear(); acceleration = Vector3.zero; downFrame = -1; }
+		internal static void Reset() { down.Clear(); axes.Clear(); acceleration = Vector3.zero; downFrame = -1; }
 	}
 
 	public static class Screen
@@ -172,8 +164,6 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue) { string v = Get(key, 'i'); return v != null ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue; }
 		public static float GetFloat(string key) { return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { string v = Get(key, 'f'); return v != null ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); Save(); }
 		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save()
 		{

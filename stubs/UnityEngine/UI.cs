@@ -35,7 +35,6 @@ namespace UnityEngine
 
 	public class Canvas : Behaviour
 	{
-		public int sortingOrder;
 	}
 
 	public class CanvasGroup : Component
@@ -62,7 +61,6 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		[SerializeField] string m_Text = "";
-		public int fontSize = 14;
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 	}
 
@@ -70,7 +68,6 @@ namespace UnityEngine.UI
 	{
 		public Sprite sprite;
 		public float fillAmount = 1f;
-		public bool preserveAspect;
 		public void SetNativeSize() { }
 	}
 
@@ -146,15 +143,6 @@ namespace UnityEngine.UI
 			foreach (Toggle t in Toggles().ToArray())
 				if (t != toggle && t.isOn) t.isOn = false;
 		}
-		public bool AnyTogglesOn() { return Toggles().Any(t => t.isOn); }
-		public IEnumerable<Toggle> ActiveToggles() { return Toggles().Where(t => t.isOn); }
-		public void SetAllTogglesOff()
-		{
-			bool was = allowSwitchOff;
-			allowSwitchOff = true;
-			foreach (Toggle t in Toggles().ToArray()) t.isOn = false;
-			allowSwitchOff = was;
-		}
 	}
 
 	public class InputField : Selectable
@@ -217,6 +205,6 @@ namespace UnityEngine.UI
 
 	public class LayoutElement : Behaviour
 	{
-		public float minHeight = -1, minWidth = -1, preferredHeight = -1, preferredWidth = -1, flexibleHeight = -1, flexibleWidth = -1;
+		public float preferredHeight = -1;
 	}
 }
