@@ -38,7 +38,14 @@ public class GameConsole
 				case "screen": return Screen();
 				case "wait": Engine.Run(Number(arg)); return "";
 				case "quit": Application.Quit(); return "";
-				case "click": return Act(() => Find<Selectable>(arg, true) is Button ? Click((Button)Find<Selectable>(arg, true)) : "no button " + arg);
+				case "click":
+					return Act(() =>
+					{
+						Button button = Find<Selectable>(arg, true) as Button;
+						if (button == null) return "no button " + arg;
+						button.onClick.Invoke();
+						return "";
+					});
 				case "type":
 					return Act(() =>
 					{
@@ -78,12 +85,6 @@ public class GameConsole
 		string result = action();
 		Engine.Run(SettleSeconds);
 		return result;
-	}
-
-	static string Click(Button button)
-	{
-		button.onClick.Invoke();
-		return "";
 	}
 
 	#region What is shown

@@ -535,8 +535,8 @@ public class GameplayController : MonoBehaviour
             {
                 bool mode = shieldController.IsPositiveMode;
                 // A colored energy counts as an obstacle when it does not match the shield mode: a
-                // positive shield hits on TypeB, a negative shield on TypeA. None and Generic
-                // always collide.
+                // positive shield hits on TypeB, a negative shield on TypeA. Generic always
+                // collides.
                 hasComparation = mode && type == EntityController.EnergyTypes.TypeB || !mode && type == EntityController.EnergyTypes.TypeA;
             }
 

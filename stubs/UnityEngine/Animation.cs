@@ -31,7 +31,7 @@ namespace UnityEngine
 		public List<AnimatorClip> clips = new List<AnimatorClip>();
 		[NonSerialized] readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		[NonSerialized] readonly Dictionary<AnimatorClip, float> playing = new Dictionary<AnimatorClip, float>();
-		[NonSerialized] static readonly List<Animator> animators = new List<Animator>();
+		static readonly List<Animator> animators = new List<Animator>();
 
 		void OnEnable() { animators.Add(this); }
 		void OnDisable() { animators.Remove(this); }

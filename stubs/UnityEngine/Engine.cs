@@ -293,7 +293,7 @@ namespace UnityEngine
 				if (!invokes.Contains(i) || i.due > Time.time) continue;
 				invokes.Remove(i);
 				if (Object.IsNull(i.target)) continue;
-				Messages.Call(i.target, i.method, null, false);
+				Messages.Call(i.target, i.method, null);
 			}
 		}
 		#endregion
@@ -321,7 +321,7 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static object Call(Component target, string name, object value, bool preferValue)
+		internal static object Call(Component target, string name, object value)
 		{
 			MethodInfo m = Find(target.GetType(), name, -1);
 			if (m == null) { Debug.LogError("Trying to call method " + target.GetType().Name + "." + name + " which does not exist"); return null; }

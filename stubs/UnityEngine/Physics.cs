@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public bool isTrigger;
-		[NonSerialized] internal static readonly List<Collider> all = new List<Collider>();
+		internal static readonly List<Collider> all = new List<Collider>();
 		public Collider() { all.Add(this); }
 
 		// world-space box: min and max corners
@@ -71,6 +71,7 @@ namespace UnityEngine
 			touching.UnionWith(now);
 		}
 
+		// the first handler may deactivate or destroy either object, so both are checked again
 		static void Contact(KeyValuePair<Collider, Collider> p, string message)
 		{
 			if (Live(p.Key) && Live(p.Value)) p.Key.gameObject.SendMessage(message, p.Value, SendMessageOptions.DontRequireReceiver);
