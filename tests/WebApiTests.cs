@@ -88,4 +88,29 @@ public class WebApiTests
 		Assert.Equal(Coordinator.MailLoginSuccessEvent, probe.Run(() => profiles.LoginWithMail(mail, "new")));
 		Assert.Equal(Coordinator.ResetPWDNotFoundEvent, probe.Run(() => profiles.ResetPassword(TestGame.Mail("nobody"), "new")));
 	}
+
+	[Fact]
+	public void AStoredUserSignsInAutomaticallyAgainstANewServerOnTheSameFolder()
+	{
+		string nick = "A" + System.Guid.NewGuid().ToString("N").Substring(0, 9);
+		using (GameApiServer first = new GameApiServer(0))
+		{
+			first.Start();
+			System.Environment.SetEnvironmentVariable("ARCADE_API_URL", first.BaseUrl);
+			GameConsole console = GameConsole.Start();
+			foreach (string command in new[] { "click StartButton", "click RegisterButton", "type EmailField " + TestGame.Mail("kept"), "type NicknameField " + nick,
+				"type PasswordField pw", "toggle ConditionsToggle", "toggle AgreeToggle", "click RegisterButton", "wait 1" })
+				console.Execute(command);
+		}
+		using (GameApiServer next = new GameApiServer(0))
+		{
+			next.Start();
+			System.Environment.SetEnvironmentVariable("ARCADE_API_URL", next.BaseUrl);
+			TestGame.NewRun();
+			GameConsole console = GameConsole.Start();
+			console.Execute("click StartButton");
+			console.Execute("wait 1");
+			Assert.Contains("text NameLabel: " + nick, console.Execute("screen"));
+		}
+	}
 }

@@ -1,9 +1,11 @@
 // Stand-in for the game's web API at http://api.arcadegame.example/API/..., the server that
 // src/NetworkServiceController.cs posts to and src/UserProfilesCoordinator.cs reads answers from.
-// A small HTTP server on 127.0.0.1 (HttpListener) that keeps everything in memory and computes
-// each answer from the requests it has had: accounts (mail, the MD5 password text as the client
-// sends it, nickname, facebook id, verified flag), login tokens, high scores ranked by score,
-// achievements and the QR code unlock flag (data_qrcode).
+// A small HTTP server on 127.0.0.1 (HttpListener) that computes each answer from the requests it
+// has had: accounts (mail, the MD5 password text as the client sends it, nickname, facebook id,
+// verified flag), login tokens, high scores ranked by score, achievements and the QR code unlock
+// flag (data_qrcode). As a real server, it keeps them across runs: in the file gameapi.json in the
+// saved-data folder (UnityEngine.PlayerPrefs.Folder as it is at Start), read at Start and written
+// after each request that changes them.
 //
 // Contract: the engine stand-in's WWW replaces "http://api.arcadegame.example" with the value of
 // the environment variable ARCADE_API_URL (this server's BaseUrl, e.g. "http://127.0.0.1:5080")
@@ -45,14 +47,24 @@ public class GameApiServer : IDisposable
 		public SortedDictionary<int, int> Achievements = new SortedDictionary<int, int>();
 	}
 
+	// What the state file holds; a token names its user by the user's place in Users.
+	private class State
+	{
+		public List<User> Users = new List<User>();
+		public Dictionary<string, int> Tokens = new Dictionary<string, int>();
+		public long ScoreSequence;
+	}
+
 	// Non-ASCII text (nicknames) is written as is, not as \u escapes, so logged answers read plainly.
 	private static readonly JsonSerializerOptions writeOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+	private static readonly JsonSerializerOptions stateOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping, IncludeFields = true, WriteIndented = true };
 
 	private readonly object gate = new object();
 	private readonly List<User> users = new List<User>();
 	private readonly Dictionary<string, User> tokens = new Dictionary<string, User>();
 	private readonly int requestedPort;
 	private long scoreSequence;
+	private string stateFile, savedState;
 	private HttpListener listener;
 	private Thread thread;
 
@@ -71,6 +83,7 @@ public class GameApiServer : IDisposable
 	{
 		if (listener != null)
 			return;
+		Load(Path.Combine(UnityEngine.PlayerPrefs.Folder, "gameapi.json"));
 		for (int attempt = 0; listener == null; attempt++)
 		{
 			int port = requestedPort != 0 ? requestedPort : FreePort();
@@ -114,6 +127,7 @@ public class GameApiServer : IDisposable
 			User user = FindByMail(mail);
 			if (user != null)
 				user.Verified = verified;
+			Save();
 			return user != null;
 		}
 	}
@@ -123,6 +137,39 @@ public class GameApiServer : IDisposable
 	{
 		lock (gate)
 			return FindByMail(mail)?.ResentMails ?? 0;
+	}
+
+	// Takes the state kept in this file, or none when there is no file yet.
+	private void Load(string file)
+	{
+		lock (gate)
+		{
+			stateFile = file;
+			savedState = File.Exists(file) ? File.ReadAllText(file) : null;
+			State state = savedState != null ? JsonSerializer.Deserialize<State>(savedState, stateOptions) : new State();
+			users.Clear();
+			users.AddRange(state.Users);
+			tokens.Clear();
+			foreach (KeyValuePair<string, int> pair in state.Tokens)
+				tokens[pair.Key] = users[pair.Value];
+			scoreSequence = state.ScoreSequence;
+		}
+	}
+
+	// Runs under the lock. Writes the state when it differs from what the file holds, through a
+	// temporary file so that a run ending midway leaves the old state whole. Nothing before Start.
+	private void Save()
+	{
+		if (stateFile == null)
+			return;
+		State state = new State { Users = users, Tokens = tokens.ToDictionary(p => p.Key, p => users.IndexOf(p.Value)), ScoreSequence = scoreSequence };
+		string text = JsonSerializer.Serialize(state, stateOptions);
+		if (text == savedState)
+			return;
+		Directory.CreateDirectory(Path.GetDirectoryName(stateFile));
+		File.WriteAllText(stateFile + ".tmp", text);
+		File.Move(stateFile + ".tmp", stateFile, true);
+		savedState = text;
 	}
 
 	private static int FreePort()
@@ -161,7 +208,10 @@ public class GameApiServer : IDisposable
 			{
 				Dictionary<string, string> fields = ReadFields(context.Request);
 				lock (gate)
+				{
 					answer = Answer(path.Substring(5), fields);
+					Save();
+				}
 			}
 			byte[] body = Encoding.UTF8.GetBytes(answer != null ? answer.ToJsonString(writeOptions) : "Not Found");
 			response.StatusCode = answer != null ? 200 : 404;
