@@ -3,6 +3,9 @@ using UnityEngine;
 
 public class MinigameAddNumbersController : MinigameController
 {
+    [SerializeField]
+    private MinigameNumberButton[] buttons;
+
     private bool[] buttonsStatus;
     private int[] activatedIndexes;
     private int[] validSequence;
@@ -22,29 +25,89 @@ public class MinigameAddNumbersController : MinigameController
         defaultInstructions = InstructionText;
     }
 
+    public override void Reset()
+    {
+        for (int index = 0; index < buttons.Length; index++)
+        {
+            if (buttons[index] != null)
+            {
+                buttons[index].Reset();
+            }
+        }
+    }
+
     public override void Activate(MinigamesCoordinator minigamesCoordinator, UIMinigamesCoordinator uiMinigamesCoordinator, float duration)
     {
         base.Activate(minigamesCoordinator, uiMinigamesCoordinator, duration);
+
+        CreateOperation();
+
+        // Shows the result and the distractors on randomly drawn free buttons; needs
+        // buttons.Length >= sequenceLength.
+        activatedIndexes = new int[sequenceLength];
+        buttonsStatus = new bool[buttons.Length];
+        int sequenceIndex = 0;
+        do
+        {
+            int num = UnityEngine.Random.Range(0, buttons.Length);
+            if (!buttonsStatus[num])
+            {
+                buttons[num].NumberValue = validSequence[sequenceIndex];
+                buttons[num].Show(true, duration);
+
+                buttonsStatus[num] = true;
+                activatedIndexes[sequenceIndex] = num;
+                sequenceIndex++;
+            }
+        }
+        while (sequenceIndex < sequenceLength);
+
+        // The instructions hold the operation's format, e.g. "Tap the result: {0} + {1} = ?".
+        instructions = string.Format(Localization.Get(defaultInstructions), leftValue, rightValue);
+
+        SubscribeToNotifications();
     }
 
     public override void Deactivate(float duration)
     {
         base.Deactivate(duration);
+
+        // Null when Deactivate runs before any Activate, or runs twice.
+        if (activatedIndexes != null)
+        {
+            for (int index = 0; index < activatedIndexes.Length; index++)
+            {
+                buttons[activatedIndexes[index]].Hide(true, duration);
+            }
+        }
+
+        activatedIndexes = null;
+        buttonsStatus = null;
+        validSequence = null;
+
+        UnsubscribeToNotifications();
     }
 
     private void SubscribeToNotifications()
     {
-
+        NotificationCenter.DefaultCenter.AddSubscriber(MinigameNumberButton.ButtonWasPressedNotification, this, "ButtonWasPressedEvent");
     }
 
     private void UnsubscribeToNotifications()
     {
-
+        NotificationCenter.DefaultCenter.RemoveSubscriber(MinigameNumberButton.ButtonWasPressedNotification, this, "ButtonWasPressedEvent");
     }
 
     private void ButtonWasPressedEvent(Notification notification)
     {
+        MinigameNumberButton button = (MinigameNumberButton)notification.Publisher;
 
+        if (button != null)
+        {
+            // Only the button holding the result completes; any other fails.
+            string name = (button.NumberValue == resultValue) ? MinigameCompletedNotification : MinigameFailedNotification;
+            NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, name));
+        }
     }
 
     /// <summary>

@@ -3,6 +3,9 @@ using UnityEngine;
 
 public class MinigameAscendingNumbersController : MinigameController
 {
+    [SerializeField]
+    private MinigameNumberButton[] buttons;
+
     private bool[] buttonsStatus;
     private int[] activatedIndexes;
     private int[] validSequence;
@@ -19,31 +22,99 @@ public class MinigameAscendingNumbersController : MinigameController
     public override void Start()
     {
         base.Start();
+        instructions = Localization.Get(InstructionText);
+    }
+
+    public override void Reset()
+    {
+        for (int index = 0; index < buttons.Length; index++)
+        {
+            if (buttons[index] != null)
+            {
+                buttons[index].Reset();
+            }
+        }
     }
 
     public override void Activate(MinigamesCoordinator minigamesCoordinator, UIMinigamesCoordinator uiMinigamesCoordinator, float duration)
     {
         base.Activate(minigamesCoordinator, uiMinigamesCoordinator, duration);
+
+        CreateSequence();
+        lastIndex = 0;
+
+        // Shows the values on randomly drawn free buttons; needs buttons.Length >= sequenceLength.
+        activatedIndexes = new int[sequenceLength];
+        buttonsStatus = new bool[buttons.Length];
+        int sequenceIndex = 0;
+        do
+        {
+            int num = UnityEngine.Random.Range(0, buttons.Length);
+            if (!buttonsStatus[num])
+            {
+                buttons[num].NumberValue = validSequence[sequenceIndex];
+                buttons[num].Show(true, duration);
+
+                buttonsStatus[num] = true;
+                activatedIndexes[sequenceIndex] = num;
+                sequenceIndex++;
+            }
+        }
+        while (sequenceIndex < sequenceLength);
+
+        SubscribeToNotifications();
     }
 
     public override void Deactivate(float duration)
     {
         base.Deactivate(duration);
+
+        // Null when Deactivate runs before any Activate, or runs twice.
+        if (activatedIndexes != null)
+        {
+            for (int index = 0; index < activatedIndexes.Length; index++)
+            {
+                buttons[activatedIndexes[index]].Hide(true, duration);
+            }
+        }
+
+        activatedIndexes = null;
+        buttonsStatus = null;
+        validSequence = null;
+
+        UnsubscribeToNotifications();
     }
 
     private void SubscribeToNotifications()
     {
-        
+        NotificationCenter.DefaultCenter.AddSubscriber(MinigameNumberButton.ButtonWasPressedNotification, this, "ButtonWasPressedEvent");
     }
 
     private void UnsubscribeToNotifications()
     {
-        
+        NotificationCenter.DefaultCenter.RemoveSubscriber(MinigameNumberButton.ButtonWasPressedNotification, this, "ButtonWasPressedEvent");
     }
 
     private void ButtonWasPressedEvent(Notification notification)
     {
-        
+        MinigameNumberButton button = (MinigameNumberButton)notification.Publisher;
+
+        if (button != null)
+        {
+            // lastIndex is the next expected place in the sorted sequence; the last one completes.
+            if (button.NumberValue == validSequence[lastIndex])
+            {
+                lastIndex++;
+                if (lastIndex >= validSequence.Length)
+                {
+                    NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, MinigameCompletedNotification));
+                }
+            }
+            else
+            {
+                NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, MinigameFailedNotification));
+            }
+        }
     }
 
     /// <summary>

@@ -1,10 +1,14 @@
 using UnityEngine;
 
 /// <summary>
-/// Unfinished minigame: Activate only runs the base setup and CreateOperation is never called here.
+/// Round where the player must tap the result of the subtraction shown in the instructions; any
+/// other number fails it.
 /// </summary>
 public class MinigameSubstractNumbersController : MinigameController
 {
+	[SerializeField]
+	private MinigameNumberButton[] buttons;
+	
 	private int sequenceLength = 6;
 	
 	private bool[] buttonsStatus;
@@ -24,28 +28,93 @@ public class MinigameSubstractNumbersController : MinigameController
 		defaultInstructions = InstructionText;
 	}
 	
+	public override void Reset ()
+	{
+		// Hide every button
+		for (int index = 0; index < buttons.Length; index++)
+		{
+			if (buttons[index] != null)
+			{
+				buttons[index].Reset();
+			}
+		}
+	}
+	
 	public override void Activate (MinigamesCoordinator minigamesCoordinator, UIMinigamesCoordinator uiMinigamesCoordinator, float duration)
 	{
 		// Do the base stuff
 		base.Activate(minigamesCoordinator, uiMinigamesCoordinator, duration);
+		
+		// Create the operation
+		CreateOperation();
+		
+		// Show the result and the distractors on random free buttons (needs buttons.Length >= sequenceLength)
+		activatedIndexes = new int[ sequenceLength ];
+		buttonsStatus = new bool[ buttons.Length ];
+		int sequenceIndex = 0;
+		do
+		{
+			int num = Random.Range(0, buttons.Length);
+			if (!buttonsStatus[num])
+			{
+				buttons[num].NumberValue = validSequence[sequenceIndex];
+				buttons[num].Show(true, duration);
+				
+				buttonsStatus[num] = true;
+				activatedIndexes[sequenceIndex] = num;
+				sequenceIndex++;
+			}
+		} while (sequenceIndex < sequenceLength);
+		
+		// The instructions hold the operation's format, e.g. "Tap the result: {0} - {1} = ?"
+		instructions = string.Format(Localization.Get(defaultInstructions), leftValue, rightValue);
+		
+		// Subscribe to notifications
+		SubscribeToNotifications();
 	}
 	
 	public override void Deactivate (float duration)
 	{
 		// Do the base stuff
 		base.Deactivate(duration);
+		
+		// Hide the shown buttons (none when Deactivate runs before any Activate, or runs twice)
+		if (activatedIndexes != null)
+		{
+			for (int index = 0; index < activatedIndexes.Length; index++)
+			{
+				buttons[activatedIndexes[index]].Hide(true, duration);
+			}
+		}
+		
+		activatedIndexes = null;
+		buttonsStatus = null;
+		validSequence = null;
+		
+		// Unsubscribe to notifications
+		UnsubscribeToNotifications();
 	}
 	
 	void SubscribeToNotifications ()
 	{
+		NotificationCenter.DefaultCenter.AddSubscriber(MinigameNumberButton.ButtonWasPressedNotification, this, "ButtonWasPressedEvent");
 	}
 	
 	void UnsubscribeToNotifications ()
 	{
+		NotificationCenter.DefaultCenter.RemoveSubscriber(MinigameNumberButton.ButtonWasPressedNotification, this, "ButtonWasPressedEvent");
 	}
 	
 	void ButtonWasPressedEvent (Notification notification)
 	{
+		MinigameNumberButton button = (MinigameNumberButton)notification.Publisher;
+		
+		if (button != null)
+		{
+			// Only the button holding the result completes; any other fails
+			string name = (button.NumberValue == resultValue) ? MinigameCompletedNotification : MinigameFailedNotification;
+			NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, name));
+		}
 	}
 	
 	/// <summary>

@@ -1,11 +1,20 @@
 using UnityEngine;
 
 /// <summary>
-/// Fails on the first collision with anything but a speed booster; completed stays false, so it
-/// only succeeds if stopped from outside.
+/// Fails on the first collision with anything but a speed booster; completes when stopped without
+/// one.
 /// </summary>
 public class SideMissionNoBlocks : SideMission
 {
+	bool error = false;
+	
+	public override void StartBehaviour ()
+	{
+		error = false;
+		
+		base.StartBehaviour();
+	}
+	
 	public void Error(Notification n)
 	{
 		EntityController energy = n.Publisher as EntityController;
@@ -22,7 +31,16 @@ public class SideMissionNoBlocks : SideMission
 			return;
 		}
 		
+		error = true;
 		this.StopBehaviour();
+	}
+	
+	public override void StopBehaviour ()
+	{
+		// Completion is decided at stop: it succeeds unless a block was hit first.
+		completed = !error;
+		
+		base.StopBehaviour();
 	}
 	
 	protected override void EvaluateReward()
