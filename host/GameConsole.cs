@@ -138,13 +138,41 @@ public class GameConsole
 	{
 		StringBuilder b = new StringBuilder();
 		foreach (GameObject root in Roots()) Describe(root.transform, b);
+		GameplayController gameplay = GameplayController.SharedInstance;
+		if (gameplay != null && gameplay.ScoreController != null)
+		{
+			string score;
+			ScoreController.FormatScore(gameplay.ScoreController.ActualPoints, out score);
+			b.Append("hud score: ").Append(score).Append(" multiplier: x").Append(gameplay.ScoreController.ActualMultiplier).Append('\n');
+		}
 		return b.ToString().TrimEnd('\n');
 	}
 
+	/// <summary>A control's text, else its pictures.</summary>
 	static string LabelOf(Component c)
 	{
 		Text t = c.GetComponentsInChildren<Text>(false).FirstOrDefault(IsShown);
-		return t != null ? t.text : "";
+		if (t != null) return t.text;
+		return string.Join(" ", c.GetComponentsInChildren<Image>(false).Where(i => IsShown(i) && i.sprite != null).Select(Picture));
+	}
+
+	static readonly KeyValuePair<string, Color>[] ColorNames =
+	{
+		new KeyValuePair<string, Color>("white", Color.white), new KeyValuePair<string, Color>("black", Color.black),
+		new KeyValuePair<string, Color>("red", Color.red), new KeyValuePair<string, Color>("green", new Color(0f, 1f, 0f)),
+		new KeyValuePair<string, Color>("blue", Color.blue), new KeyValuePair<string, Color>("yellow", Color.yellow),
+		new KeyValuePair<string, Color>("cyan", Color.cyan), new KeyValuePair<string, Color>("magenta", Color.magenta),
+		new KeyValuePair<string, Color>("orange", new Color(1f, 0.5f, 0f)), new KeyValuePair<string, Color>("purple", new Color(0.5f, 0f, 0.5f)),
+		new KeyValuePair<string, Color>("pink", new Color(1f, 0.4f, 0.7f)),
+	};
+
+	/// <summary>A placeholder picture as a player would see it: what it shows, its tint unless white, its size unless whole.</summary>
+	static string Picture(Image image)
+	{
+		Color c = image.color;
+		string tint = ColorNames.OrderBy(n => Mathf.Abs(n.Value.r - c.r) + Mathf.Abs(n.Value.g - c.g) + Mathf.Abs(n.Value.b - c.b)).First().Key;
+		float scale = image.transform.localScale.x;
+		return image.sprite.name + (tint == "white" ? "" : " " + tint) + (Mathf.Abs(scale - 1f) < 0.005f ? "" : " x" + scale.ToString("0.00", CultureInfo.InvariantCulture));
 	}
 
 	static void Describe(Transform t, StringBuilder b)
@@ -172,7 +200,8 @@ public class GameConsole
 		Text label = t.GetComponent<Text>();
 		if (label != null && IsShown(label) && label.text.Length > 0) b.Append("text ").Append(t.name).Append(": ").Append(label.text.Replace("\n", " / ")).Append('\n');
 		Image image = t.GetComponent<Image>();
-		if (image != null && IsShown(image) && image.fillAmount < 1f) b.Append("bar ").Append(t.name).Append(": ").Append(Mathf.RoundToInt(image.fillAmount * 100)).Append("%\n");
+		if (image != null && IsShown(image) && (image.type == Image.Type.Filled || image.fillAmount < 1f)) b.Append("bar ").Append(t.name).Append(": ").Append(Mathf.RoundToInt(image.fillAmount * 100)).Append("%\n");
+		else if (image != null && IsShown(image) && image.sprite != null) b.Append("image ").Append(t.name).Append(": ").Append(Picture(image)).Append('\n');
 		foreach (Transform child in t) Describe(child, b);
 	}
 	#endregion

@@ -53,23 +53,25 @@ public static class MenuScene
 	{
 		if (GameObject.Find("Default AppManager") == null)
 			Node("Default AppManager", null, typeof(AppManager)).GetComponent<AppManager>().Set("startingMenuState", UIMenuCoordinator.StateNames.Titlescreen);
-		if (GameObject.Find("Default Network Service Controller") == null)
-			Node("Default Network Service Controller", null, typeof(NetworkServiceController));
 		if (GameObject.Find("Default UserProfilesCoordinator") == null)
 			Node("Default UserProfilesCoordinator", null, typeof(UserProfilesCoordinator));
-		if (GameObject.Find("Default AchievementController") == null)
-		{
-			GameObject achievements = Node("Default AchievementController", null, typeof(AchievementController));
-			Achievement<PointsAchievement>(achievements, 1).Set("pointsNeeded", 50000);
-			Achievement<PointsAchievement>(achievements, 2).Set("pointsNeeded", 250000);
-			Achievement<MultiplierAchievement>(achievements, 3).Set("multiplierNeeded", 20);
-			Achievement<MultiplierAchievement>(achievements, 4).Set("multiplierNeeded", 50);
-			Achievement<FlyingAchievement>(achievements, 5).Set("consecutivePerfectsNeeded", 3);
-			Achievement<RepairAchievement>(achievements, 6);
-			Achievement<AchievementBehaviour>(achievements, 7);
-		}
 		if (NativeToolkitManager.Instance == null)
 			Object.DontDestroyOnLoad(Node("NativeToolkitManager", null, typeof(NativeToolkitManager)));
+	}
+
+	/// <summary>The achievements' singleton, a prefab its first user loads (SingletonUtility), so that
+	/// it is there for whichever scene asks first.</summary>
+	public static GameObject BuildAchievements()
+	{
+		GameObject achievements = Node("Default AchievementController", null, typeof(AchievementController));
+		Achievement<PointsAchievement>(achievements, 1).Set("pointsNeeded", 50000);
+		Achievement<PointsAchievement>(achievements, 2).Set("pointsNeeded", 250000);
+		Achievement<MultiplierAchievement>(achievements, 3).Set("multiplierNeeded", 20);
+		Achievement<MultiplierAchievement>(achievements, 4).Set("multiplierNeeded", 50);
+		Achievement<FlyingAchievement>(achievements, 5).Set("consecutivePerfectsNeeded", 3);
+		Achievement<RepairAchievement>(achievements, 6);
+		Achievement<AchievementBehaviour>(achievements, 7);
+		return achievements;
 	}
 
 	/// <summary>An achievement with its id and the name of its row in the table.</summary>
@@ -200,6 +202,7 @@ public static class MenuScene
 		Label(view, "RankTitle", "profile_rank");
 		Text rank = Label(view, "RankLabel", null);
 		Image fill = UI("RankProgressBar", view, typeof(Image)).GetComponent<Image>();
+		fill.type = Image.Type.Filled;
 		Text fillValue = Label(view, "RankProgressLabel", null);
 		Text ranks = Label(view, "RanksUnlockedLabel", null);
 		List<Text> thresholds = new List<Text>();

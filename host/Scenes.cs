@@ -13,6 +13,10 @@ public static class Scenes
 	{
 		Engine.RegisterScene(MainMenu, MenuScene.Build);
 		Engine.RegisterScene(Loading, BuildLoading);
+		Engine.RegisterScene(Gameplay, GameplayScene.Build);
+		// singletons their first user loads from a prefab and keeps across scenes
+		Resources.Register(SingletonUtility.PrefabFolder + "Default AchievementController", Engine.BuildAsset(MenuScene.BuildAchievements));
+		Resources.Register(SingletonUtility.PrefabFolder + "Default Network Service Controller", Engine.BuildAsset(() => new GameObject("Default Network Service Controller", typeof(NetworkServiceController))));
 	}
 
 	/// <summary>A loading screen that adds the gameplay scene, then goes.</summary>

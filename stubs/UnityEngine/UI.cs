@@ -66,6 +66,8 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
+		public enum Type { Simple, Sliced, Tiled, Filled }
+		public Type type;
 		public Sprite sprite;
 		public float fillAmount = 1f;
 		public void SetNativeSize() { }
