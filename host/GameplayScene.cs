@@ -1,8 +1,9 @@
 // The gameplay scene: the gameplay controller with its four phases (demo, setup, flying, repair),
 // each with its camera, UI root and music; the fade, the minigames and their coordinator, the
-// flight's path, probe, extruder, entities and their pool, the HUD, pause and game over views, and
-// the prefabs the scripts instantiate (spline, tunnel node, one entity per lane). Art is left blank:
-// images carry named placeholder sprites and no pixels, meshes are a single quad.
+// flight's path, probe, extruder, entities and bullets with their pools, the HUD, pause and game
+// over views, and the prefabs the scripts instantiate (spline, tunnel node, one entity per lane,
+// bullet). Art is left blank: images carry named placeholder sprites and no pixels, meshes are a
+// single quad.
 using System.Collections.Generic;
 using PathologicalGames;
 using UnityEngine;
@@ -33,6 +34,9 @@ public static class GameplayScene
 		SpawnPool entities = Node("entities", null, typeof(SpawnPool)).GetComponent<SpawnPool>();
 		for (int lane = 0; lane < Lanes; lane++) entities.prefabList.Add(Engine.BuildAsset(() => Entity(lane, quad)).transform);
 		Node("EntitiesManager", null, typeof(EntitiesManager));
+		Node("bullets", null, typeof(SpawnPool)).GetComponent<SpawnPool>().prefabList.Add(Engine.BuildAsset(Bullet).transform);
+		GameObject bullets = Node("BulletsManager", null, typeof(AudioSource), typeof(BulletsManager));
+		bullets.GetComponent<AudioSource>().playOnAwake = false;
 		// made before the controllers, so that its views start before the controllers publish
 		GameObject flyingView = FlyingView();
 
@@ -40,7 +44,7 @@ public static class GameplayScene
 		root.GetComponent<SpeedController>().topValue = 30f;
 		GameplayController gameplay = root.AddComponent<GameplayController>();
 		gameplay.startPhase = GameplayController.GamePhases.Demo;
-		gameplay.Set("fadeController", fade);
+		gameplay.Set("fadeController", fade).Set("bulletsManager", bullets.GetComponent<BulletsManager>());
 		MinigamesCoordinator minigames = Node("MinigamesCoordinator", null, typeof(MinigamesCoordinator)).GetComponent<MinigamesCoordinator>();
 		minigames.overallDuration = 30f;
 
@@ -366,7 +370,7 @@ public static class GameplayScene
 		pause.pauseIcon = pause.pauseButton.GetComponent<Image>();
 		pause.pressedScale = Vector3.one * 1.1f;
 
-		GameObject info = UI("Info", view, typeof(CanvasGroup));
+		GameObject info = UI("Info", ui, typeof(CanvasGroup));	// seen before the tunnel lights the view
 		info.GetComponent<CanvasGroup>().alpha = 0f;
 		Tween<UITweenAlpha>(info, null, null);
 		GameObject briefing = UI("Briefing", info, typeof(CanvasGroup));
@@ -427,6 +431,19 @@ public static class GameplayScene
 		MegaSpline spline = new MegaSpline();
 		for (int i = 0; i < 80; i++) spline.knots.Add(new MegaKnot { p = new Vector3(0f, 0f, i * 100f) });
 		shape.splines.Add(spline);
+		return go;
+	}
+
+	/// <summary>A shot: it rides the path at the craft's place around the tunnel.</summary>
+	static GameObject Bullet()
+	{
+		GameObject go = new GameObject("Bullet", typeof(MegaShapeFollow), typeof(BoxCollider));
+		go.tag = "Bullet";
+		BoxCollider collider = go.GetComponent<BoxCollider>();
+		collider.isTrigger = true;
+		collider.center = new Vector3(0f, -LaneRadius, 0f);
+		collider.size = Vector3.one * 0.8f;
+		go.AddComponent<BulletController>().Set("blueMesh", Node("BlueMesh", go, typeof(MeshRenderer))).Set("redMesh", Node("RedMesh", go, typeof(MeshRenderer)));
 		return go;
 	}
 

@@ -109,8 +109,8 @@ public class GameplayTests
 	public void AnEmptiedShieldEndsTheGameAndTheSignedInUsersResultIsKept()
 	{
 		string nick = "G" + Guid.NewGuid().ToString("N").Substring(0, 9);
-		Play("click StartButton", "click RegisterButton", "type EmailField " + TestGame.Mail("play"), "type NicknameField " + nick,
-			"type PasswordField pw", "toggle ConditionsToggle", "toggle AgreeToggle", "click RegisterButton", "wait 1", "click PlayButton");
+		Register(TestGame.Mail("play"), nick);
+		Play("click PlayButton");
 		string over = GameOver();
 		long score = Score.ActualPoints;
 		int xp = GameplayController.SharedInstance.ExperienceController.Earned;
@@ -141,6 +141,64 @@ public class GameplayTests
 		Assert.Contains("button GuestButton", Play("click MenuButton", "click StartButton"));
 	}
 
+	[Fact]
+	public void InShooterTapsFireBulletsThatDestroyEntitiesForPoints()
+	{
+		Register(TestGame.Mail("shooter"), "S" + Guid.NewGuid().ToString("N").Substring(0, 9));
+		UserProfilesCoordinator.DefaultCoordinator.CurrentUser.UnlockedExtra = true;	// as a scanned code leaves it
+		Play("click ProfileButton", "click HomeButton", "click ShooterButton");
+		Until("button SkipButton");
+		Play("click SkipButton");
+		Until("text TapToContinue", 60f);
+		Assert.Contains("image ShieldOff: ShieldOff", Play("wait 0.5", "tap 360 300"));
+		Probe shots = Probe.Listen(BulletsManager.PlayerHaShotBulletNotification, EntityController.EntityDidCollideWithBulletNotification);
+		EntityController target = null;
+		Until(s => (target = Ahead()) != null, 30f);
+		long points = Score.ActualPoints;
+		Play(target.EnergyType == EntityController.EnergyTypes.TypeA ? "tap 100 300" : "tap 600 300");
+		Until(s => shots.hits >= 2, 5f);
+		Assert.Same(target, shots.received[1].Publisher);
+		Assert.True(Score.ActualPoints - points >= 200);
+		Assert.Equal(target.EnergyType, ((BulletController)shots.received[0].Publisher).EnergyType);
+	}
+
+	[Fact]
+	public void AnAchievementCompletedInPlayIsCountedInTheLeaderboard()
+	{
+		string mail = TestGame.Mail("achiever");
+		Register(mail, "A" + Guid.NewGuid().ToString("N").Substring(0, 9));
+		Assert.Contains("text AchievementsLabel: Achievements unlocked: 0/7", Play("click LeaderboardButton"));
+		Play("click HomeButton", "click PlayButton");
+		ToFlightFromDemo();
+		// three flights in a row that leave the shield some energy: the flying achievement
+		Fly(s => GameplayController.SharedInstance.PlaythroughRepairPhaseTimes == 2 && Playable(s), 400f);
+		Achievement flying = AchievementController.DefaultController.GetComponentsInChildren<FlyingAchievement>()[0].Achievement;
+		Assert.Equal(100, flying.Percent);
+		Crash();
+		Assert.Equal(100, UserProfilesCoordinator.DefaultCoordinator.CurrentUser.GetAchievementStatus(flying).Percent);
+		Assert.Contains("text AchievementsLabel: Achievements unlocked: 1/7", Play("click MenuButton", "click StartButton", "click LeaderboardButton", "wait 1"));
+		TestGame.NewRunKeepingNothing();	// the web API has it: signed in on another phone
+		console = GameConsole.Start();
+		Play("click StartButton", "click LoginButton", "type EmailField " + mail, "type PasswordField pw", "click LoginButton", "wait 1");
+		Assert.Contains("text AchievementsLabel: Achievements unlocked: 1/7", Play("click LeaderboardButton", "wait 1"));
+	}
+
+	[Fact]
+	public void ACompletedSideMissionAddsItsReward()
+	{
+		Play("click StartButton", "click GuestButton");
+		ToFlightFromDemo();
+		Fly(s => GameplayController.SharedInstance.PlaythroughRepairPhaseTimes == 2 && s.Contains("text EndPhase"), 400f);
+		// the fourth flight draws its mission: this seed draws the fourth, no mistakes
+		UnityEngine.Random.InitState(Enumerable.Range(0, 100).First(seed => new System.Random(seed).Next(0, 5) == 3));
+		Probe completed = Probe.Listen(SideMission.SideMissionCompletedEvent);
+		Assert.Contains("text BriefingText: SIDE MISSION / No mistakes: don't use up your shield", Fly(s => s.Contains("SIDE MISSION"), 30f));
+		long points = Score.ActualPoints;
+		Fly(s => s.Contains("text SideCompletedText: Side mission completed!"), 120f);
+		Assert.Equal(15000, ((SideMission)completed.received[0].Publisher).Reward);
+		Assert.True(Score.ActualPoints - points >= 15000);
+	}
+
 	#region Playing
 	/// <summary>Runs the commands, then returns the screen.</summary>
 	string Play(params string[] commands)
@@ -151,6 +209,13 @@ public class GameplayTests
 			Assert.True(output.Length == 0, command + ": " + output);
 		}
 		return console.Execute("screen");
+	}
+
+	/// <summary>A new user, signed in at the main menu.</summary>
+	void Register(string mail, string nick)
+	{
+		Play("click StartButton", "click RegisterButton", "type EmailField " + mail, "type NicknameField " + nick,
+			"type PasswordField pw", "toggle ConditionsToggle", "toggle AgreeToggle", "click RegisterButton", "wait 1");
 	}
 
 	/// <summary>Lets time pass, a tenth of a second at a time, until the screen shows what is asked.</summary>
@@ -178,8 +243,15 @@ public class GameplayTests
 	/// <summary>To the first flight, tapping the freeze away.</summary>
 	void ToFlight()
 	{
-		ToSetup();
-		Until("text TapToContinue", 45f);
+		Play("click StartButton", "click GuestButton");
+		ToFlightFromDemo();
+	}
+
+	void ToFlightFromDemo()
+	{
+		Until("button SkipButton");
+		Play("click SkipButton");
+		Until("text TapToContinue", 60f);
 		Play("wait 0.5", "tap 360 300");
 	}
 
@@ -233,13 +305,15 @@ public class GameplayTests
 		return (EntityController)probe.received[0].Publisher;
 	}
 
-	/// <summary>Gets hit until the game is over, past repairs; the game over view's screen.</summary>
+	/// <summary>From the demo, gets hit until the game is over, past repairs; the game over view's screen.</summary>
 	string GameOver()
 	{
 		Until("button SkipButton");
 		Play("click SkipButton");
-		return Until(s => s.Contains("button RestartButton"), 400f, () => SetShieldFor(false));
+		return Crash();
 	}
+
+	string Crash() { return Until(s => s.Contains("button RestartButton"), 400f, () => SetShieldFor(false)); }
 
 	/// <summary>A minigame whose buttons take presses.</summary>
 	static bool Playable(string screen)
