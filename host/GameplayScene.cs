@@ -20,7 +20,8 @@ public static class GameplayScene
 	{
 		Mesh quad = Quad();
 		UIFadeController fade = Fade();
-		Node("GameConfig", null, typeof(GameConfig)).GetComponent<GameConfig>().Set("trailTypeA", new Material()).Set("obstacleTypeA", new Material())
+		// the scripts call TypeA energy blue (blue bullets, blue blocks) and TypeB red
+		Node("GameConfig", null, typeof(GameConfig)).GetComponent<GameConfig>().Set("colorTypeA", Color.blue).Set("colorTypeB", Color.red).Set("trailTypeA", new Material()).Set("obstacleTypeA", new Material())
 			.Set("trailTypeB", new Material()).Set("obstacleTypeB", new Material()).Set("trailGeneric", new Material()).Set("obstacleGeneric", new Material())
 			.Set("trailSpeedBooster", new Material()).Set("obstacleSpecial", new Material()).Set("trailSpecial", new Material())
 			.Set("obstacleProtection", new Material()).Set("trailProtection", new Material());

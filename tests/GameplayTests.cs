@@ -54,8 +54,8 @@ public class GameplayTests
 	public void TapsSwitchTheShieldWhoseColourDecidesWhatIsCollectedAndWhatHits()
 	{
 		ToFlight();
-		Assert.Contains("image ShieldPositive: Plus red", Play("tap 360 1200"));	// above the valid height: no switch
-		Assert.Contains("image ShieldNegative: Minus blue", Play("tap 360 300"));
+		Assert.Contains("image ShieldPositive: Plus blue", Play("tap 360 1200"));	// above the valid height: no switch
+		Assert.Contains("image ShieldNegative: Minus red", Play("tap 360 300"));
 
 		long points = Score.ActualPoints;
 		float status = Score.ActualMultiplierStatus;
