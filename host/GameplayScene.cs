@@ -14,7 +14,6 @@ public static class GameplayScene
 {
 	public const int Lanes = 5;
 	public const float LaneStep = 30f, LaneRadius = 3.5f;	// lanes at -60..60 degrees around the bottom of the tunnel
-	const string TimeExpired = "MinigameGameplayTimeExpired";	// MinigamesCoordinator.GameplayTimeExpiredNotification
 
 	public static void Build()
 	{
@@ -170,7 +169,7 @@ public static class GameplayScene
 	{
 		GameObject camera = PhaseCamera(phase, name, Clip(events[events.Length - 1].stringParameter, 3f, "FollowTrack", false, events));
 		FollowTrackController track = camera.AddComponent<FollowTrackController>();
-		track.beginEventName = TimeExpired;
+		track.beginEventName = MinigamesCoordinator.GameplayTimeExpiredNotification;
 		track.delayOnBegin = delay;
 		GameObject hole = Node("BlackHole", phase, typeof(BlackHoleRotator));
 		hole.transform.position = new Vector3(0, 0, 40);
