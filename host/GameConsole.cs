@@ -156,14 +156,11 @@ public class GameConsole
 		return string.Join(" ", c.GetComponentsInChildren<Image>(false).Where(i => IsShown(i) && i.sprite != null).Select(Picture));
 	}
 
-	static readonly KeyValuePair<string, Color>[] ColorNames =
+	static readonly Dictionary<string, Color> ColorNames = new Dictionary<string, Color>
 	{
-		new KeyValuePair<string, Color>("white", Color.white), new KeyValuePair<string, Color>("black", Color.black),
-		new KeyValuePair<string, Color>("red", Color.red), new KeyValuePair<string, Color>("green", new Color(0f, 1f, 0f)),
-		new KeyValuePair<string, Color>("blue", Color.blue), new KeyValuePair<string, Color>("yellow", Color.yellow),
-		new KeyValuePair<string, Color>("cyan", Color.cyan), new KeyValuePair<string, Color>("magenta", Color.magenta),
-		new KeyValuePair<string, Color>("orange", new Color(1f, 0.5f, 0f)), new KeyValuePair<string, Color>("purple", new Color(0.5f, 0f, 0.5f)),
-		new KeyValuePair<string, Color>("pink", new Color(1f, 0.4f, 0.7f)),
+		{ "white", Color.white }, { "black", Color.black }, { "red", Color.red }, { "green", new Color(0f, 1f, 0f) }, { "blue", Color.blue },
+		{ "yellow", Color.yellow }, { "cyan", Color.cyan }, { "magenta", Color.magenta }, { "orange", new Color(1f, 0.5f, 0f) },
+		{ "purple", new Color(0.5f, 0f, 0.5f) }, { "pink", new Color(1f, 0.4f, 0.7f) },
 	};
 
 	/// <summary>A placeholder picture as a player would see it: what it shows, its tint unless white, its size unless whole.</summary>
@@ -200,8 +197,11 @@ public class GameConsole
 		Text label = t.GetComponent<Text>();
 		if (label != null && IsShown(label) && label.text.Length > 0) b.Append("text ").Append(t.name).Append(": ").Append(label.text.Replace("\n", " / ")).Append('\n');
 		Image image = t.GetComponent<Image>();
-		if (image != null && IsShown(image) && (image.type == Image.Type.Filled || image.fillAmount < 1f)) b.Append("bar ").Append(t.name).Append(": ").Append(Mathf.RoundToInt(image.fillAmount * 100)).Append("%\n");
-		else if (image != null && IsShown(image) && image.sprite != null) b.Append("image ").Append(t.name).Append(": ").Append(Picture(image)).Append('\n');
+		if (image != null && IsShown(image))
+		{
+			if (image.type == Image.Type.Filled) b.Append("bar ").Append(t.name).Append(": ").Append(Mathf.RoundToInt(image.fillAmount * 100)).Append("%\n");
+			else if (image.sprite != null) b.Append("image ").Append(t.name).Append(": ").Append(Picture(image)).Append('\n');
+		}
 		foreach (Transform child in t) Describe(child, b);
 	}
 	#endregion

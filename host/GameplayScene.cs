@@ -165,9 +165,9 @@ public static class GameplayScene
 	#region Setup and repair
 	/// <summary>A camera on the track into the black hole: when the minigames' time is up it follows
 	/// the track, and the clip's end leads to the next flight.</summary>
-	static void BlackHoleTrack(GameObject phase, string name, float delay, params AnimationEvent[] events)
+	static void BlackHoleTrack(GameObject phase, string name, string clip, float delay, params AnimationEvent[] events)
 	{
-		GameObject camera = PhaseCamera(phase, name, Clip(events[events.Length - 1].stringParameter, 3f, "FollowTrack", false, events));
+		GameObject camera = PhaseCamera(phase, name, Clip(clip, 3f, "FollowTrack", false, events));
 		FollowTrackController track = camera.AddComponent<FollowTrackController>();
 		track.beginEventName = MinigamesCoordinator.GameplayTimeExpiredNotification;
 		track.delayOnBegin = delay;
@@ -180,7 +180,7 @@ public static class GameplayScene
 		GamePhaseSetupController setup = Phase<GamePhaseSetupController>(root, "SetupPhase");
 		setup.minigamesCoordinator = minigames;
 		setup.Set("musicFader", setup.GetComponent<MusicFader>());
-		BlackHoleTrack(setup.gameObject, "SetupCamera", 1f, Event(2.9f, "AnimationFinished", "EnterBlackHole1"));
+		BlackHoleTrack(setup.gameObject, "SetupCamera", "EnterBlackHole1", 1f, Event(2.9f, "AnimationFinished", "EnterBlackHole1"));
 		setup.uiRoot = UI("UISetup", setup.gameObject, typeof(Canvas));
 		ui = MinigamesView(setup.uiRoot, null);
 		GameObject games = UI("SetupMinigames", ui.gameObject);
@@ -191,11 +191,9 @@ public static class GameplayScene
 
 	static MinigameQTEButton QTEButton(GameObject parent)
 	{
-		GameObject go = UI("QTEButton", parent, typeof(Image), typeof(Button), typeof(MinigameQTEButton));
-		MinigameQTEButton button = go.GetComponent<MinigameQTEButton>();
+		MinigameQTEButton button = GameButton<MinigameQTEButton>(parent, "QTEButton");
+		GameObject go = button.gameObject;
 		go.GetComponent<CanvasGroup>().alpha = 0f;	// shown by its minigame
-		go.GetComponent<Button>().onClick.AddPersistentListener(button, "ButtonWasPressed");
-		Tween<UITweenScale>(go, button, "TweenScaleAniamtionDidFinished");
 		Image ring = Picture(go, "Ring", "Ring");
 		Picture(go, "Target", "Target").transform.localScale = Vector3.one * 0.67f;	// the ring counts while inside the target
 		Image ok = Picture(go, "Hit", "Check"), failed = Picture(go, "Miss", "Cross");
@@ -233,7 +231,7 @@ public static class GameplayScene
 		GamePhaseRepairController repair = Phase<GamePhaseRepairController>(root, "RepairPhase");
 		repair.minigamesCoordinator = minigames;
 		repair.particleSystems = new[] { Particles(repair.gameObject, "Sparks") };
-		BlackHoleTrack(repair.gameObject, "RepairCamera", 2.5f, Event(0.1f, "RepairPrepareEnterBlackHole", null), Event(2.9f, "AnimationFinished", "EnterBlackHole3"));
+		BlackHoleTrack(repair.gameObject, "RepairCamera", "EnterBlackHole3", 2.5f, Event(0.1f, "RepairPrepareEnterBlackHole", null), Event(2.9f, "AnimationFinished", "EnterBlackHole3"));
 		repair.uiRoot = UI("UIRepair", repair.gameObject, typeof(Canvas));
 		ui = MinigamesView(repair.uiRoot, "ingame_repair_title");
 		GameObject games = UI("RepairMinigames", ui.gameObject);
