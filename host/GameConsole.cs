@@ -1,17 +1,18 @@
 // The host's typed commands: what a player sees (screen) and does (click, type, toggle, tap, tilt,
-// back, scan), and the passing of time (wait). Each action is followed by SettleSeconds of frames.
+// back, home, scan), and the passing of time (wait). Each action is followed by SettleSeconds of frames.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using PathologicalGames;
 using UnityEngine;
 using UnityEngine.UI;
 
 public class GameConsole
 {
 	public const float SettleSeconds = 1f;
-	public const string Help = "screen | click <name> | type <name> <text> | toggle <name> | tap <x> <y> | tilt <x> | back | scan <text> | wait <seconds> | quit";
+	public const string Help = "screen | click <name> | type <name> <text> | toggle <name> | tap <x> <y> | tilt <x> | back | home | scan <text> | wait <seconds> | quit";
 
 	/// <summary>A fresh engine with the game's scenes registered and the menu loaded.</summary>
 	public static GameConsole Start()
@@ -68,6 +69,7 @@ public class GameConsole
 				case "tilt":
 					return Act(() => { Input.SetAcceleration(new Vector3(Number(arg), 0f, 0f)); Input.SetAxis("Horizontal", Number(arg)); return ""; });
 				case "back": return Act(() => { Input.PressKey(KeyCode.Escape); return ""; });
+				case "home": return Act(() => { Engine.ApplicationPause(true); Engine.ApplicationPause(false); return ""; });
 				case "scan": return Act(() => NativeDevice.Scan((arg + " " + rest).Trim()) ? "" : "no scan was asked for");
 				default: return "unknown command: " + words[0] + "\n" + Help;
 			}
@@ -145,7 +147,53 @@ public class GameConsole
 			ScoreController.FormatScore(gameplay.ScoreController.ActualPoints, out score);
 			b.Append("hud score: ").Append(score).Append(" multiplier: x").Append(gameplay.ScoreController.ActualMultiplier).Append('\n');
 		}
+		Tunnel(b);
 		return b.ToString().TrimEnd('\n');
+	}
+
+	/// <summary>While a flight runs: the craft's angle around the tunnel, then each entity ahead whose block
+	/// is still there to meet, nearest first, with its angle and distance along the path. Angles grow as a
+	/// positive tilt steers, and are measured where the path runs by each block.</summary>
+	static void Tunnel(StringBuilder b)
+	{
+		GameObject craft = GameObject.FindGameObjectWithTag("Player");
+		PlayerController player = craft != null ? craft.GetComponent<PlayerController>() : null;
+		SpawnPool pool = PoolManager.Pools["entities"];
+		if (player == null || !player.CanCollide || pool == null) return;
+		MegaShapeFollow follow = craft.GetComponent<MegaShapeFollow>();
+		MegaShape path = follow.Targets[0].shape;
+		float length = path.splines[0].length;
+		b.Append("craft: angle ").Append(Angle(follow.rotate.z)).Append('\n');
+		var ahead = new List<KeyValuePair<float, string>>();
+		foreach (Transform t in pool)
+		{
+			Collider block = t.GetComponentInChildren<Collider>();
+			if (block == null || block.GetComponentsInChildren<Renderer>(false).Length == 0) continue;
+			Vector3 position = block.transform.position, heading;
+			float alpha = follow.Alpha;
+			for (int i = 0; i < 3; i++) alpha += Vector3.Dot(position - path.InterpCurve3D(0, alpha, out heading), heading.normalized) / length;
+			Vector3 point = path.InterpCurve3D(0, alpha, out heading);
+			Vector3 at = Quaternion.Inverse(Quaternion.LookRotation(heading, path.transform.up)) * (position - point);
+			float distance = (alpha - follow.Alpha) * length;
+			if (distance > 0f) ahead.Add(new KeyValuePair<float, string>(distance, Kind(t.GetComponent<EntityController>().EnergyType) + " at angle " + Angle(Mathf.Atan2(at.x, -at.y) * Mathf.Rad2Deg)));
+		}
+		foreach (KeyValuePair<float, string> e in ahead.OrderBy(e => e.Key)) b.Append("ahead ").Append(Mathf.RoundToInt(e.Key)).Append(": ").Append(e.Value).Append('\n');
+	}
+
+	/// <summary>Degrees around the tunnel from its bottom, -180 .. 180.</summary>
+	static int Angle(float degrees) { return Mathf.RoundToInt(Mathf.Repeat(degrees + 180f, 360f) - 180f); }
+
+	/// <summary>An entity as a player sees it: energy blocks by their colour in the scene's GameConfig.</summary>
+	static string Kind(EntityController.EnergyTypes type)
+	{
+		switch (type)
+		{
+			case EntityController.EnergyTypes.TypeA:
+			case EntityController.EnergyTypes.TypeB: return ColorName(GameConfig.SharedInstance.GetColorForType(type)) + " block";
+			case EntityController.EnergyTypes.Generic: return "obstacle";
+			case EntityController.EnergyTypes.SpeedBooster: return "speed booster";
+			default: return type.ToString().ToLowerInvariant();
+		}
 	}
 
 	/// <summary>A control's text, else its pictures.</summary>
@@ -166,10 +214,26 @@ public class GameConsole
 	/// <summary>A placeholder picture as a player would see it: what it shows, its tint unless white, its size unless whole.</summary>
 	static string Picture(Image image)
 	{
-		Color c = image.color;
-		string tint = ColorNames.OrderBy(n => Mathf.Abs(n.Value.r - c.r) + Mathf.Abs(n.Value.g - c.g) + Mathf.Abs(n.Value.b - c.b)).First().Key;
+		string tint = ColorName(image.color);
 		float scale = image.transform.localScale.x;
 		return image.sprite.name + (tint == "white" ? "" : " " + tint) + (Mathf.Abs(scale - 1f) < 0.005f ? "" : " x" + scale.ToString("0.00", CultureInfo.InvariantCulture));
+	}
+
+	static string ColorName(Color c)
+	{
+		return ColorNames.OrderBy(n => Mathf.Abs(n.Value.r - c.r) + Mathf.Abs(n.Value.g - c.g) + Mathf.Abs(n.Value.b - c.b)).First().Key;
+	}
+
+	/// <summary>A shown control that takes no clicks, or that its groups dim (as a pressed minigame button).</summary>
+	static string State(Selectable s)
+	{
+		float alpha = 1f;
+		for (Transform t = s.transform; t != null; t = t.parent)
+		{
+			CanvasGroup group = t.GetComponent<CanvasGroup>();
+			if (group != null) alpha *= group.alpha;
+		}
+		return (IsClickable(s) ? "" : " (disabled)") + (alpha < 0.5f ? " (dimmed)" : "");
 	}
 
 	static void Describe(Transform t, StringBuilder b)
@@ -180,18 +244,18 @@ public class GameConsole
 		Toggle toggle = t.GetComponent<Toggle>();
 		if (button != null && IsShown(button))
 		{
-			b.Append("button ").Append(t.name).Append(": ").Append(LabelOf(button)).Append(IsClickable(button) ? "" : " (disabled)").Append('\n');
+			b.Append("button ").Append(t.name).Append(": ").Append(LabelOf(button)).Append(State(button)).Append('\n');
 			return;
 		}
 		if (field != null && IsShown(field))
 		{
 			string text = field.contentType == InputField.ContentType.Password ? new string('*', field.text.Length) : field.text;
-			b.Append("field ").Append(t.name).Append(": ").Append(text.Length > 0 ? text : "<" + LabelOf(field) + ">").Append(IsClickable(field) ? "" : " (disabled)").Append('\n');
+			b.Append("field ").Append(t.name).Append(": ").Append(text.Length > 0 ? text : "<" + LabelOf(field) + ">").Append(State(field)).Append('\n');
 			return;
 		}
 		if (toggle != null && IsShown(toggle))
 		{
-			b.Append("toggle ").Append(t.name).Append(": ").Append(toggle.isOn ? "[x] " : "[ ] ").Append(LabelOf(toggle)).Append(IsClickable(toggle) ? "" : " (disabled)").Append('\n');
+			b.Append("toggle ").Append(t.name).Append(": ").Append(toggle.isOn ? "[x] " : "[ ] ").Append(LabelOf(toggle)).Append(State(toggle)).Append('\n');
 			return;
 		}
 		Text label = t.GetComponent<Text>();

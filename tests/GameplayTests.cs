@@ -90,6 +90,28 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void TheScreenListsWhatIsAheadInTheTunnelUntilTheCraftMeetsIt()
+	{
+		ToFlight();
+		EntityController next = null;
+		Until(s => (next = Ahead()) != null, 30f);
+		string colour = next.EnergyType == EntityController.EnergyTypes.TypeA ? "blue" : "red";
+		string near = Until(s => Regex.IsMatch(s, @"(?m)^ahead [0-9]: \w+ block at angle 0$"), 20f);
+		Assert.Matches("(?m)^craft: angle 0$", near);
+		Assert.Matches("(?m)^ahead [0-9]: " + colour + " block at angle 0$", near);
+		Probe met = Probe.Listen(EntityController.EntityDidCollideWithPlayerNotification);
+		Assert.DoesNotMatch(@"(?m)^ahead [0-9]: .* at angle 0$", Until(s => met.received.Any(n => n.Publisher == next), 5f));
+	}
+
+	[Fact]
+	public void TheHomeKeyPausesAFlight()
+	{
+		ToFlight();
+		Assert.Contains("button ResumeButton: Resume", Play("home"));
+		Assert.Equal(0f, Time.timeScale);
+	}
+
+	[Fact]
 	public void PauseStopsTimeAndResumeRestartsIt()
 	{
 		ToFlight();

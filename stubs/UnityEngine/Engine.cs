@@ -198,6 +198,13 @@ namespace UnityEngine
 			for (float t = 0; t < seconds - 1e-4f && !QuitRequested; t += FrameTime) Step(FrameTime);
 		}
 
+		/// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause to the live scripts that have it.</summary>
+		public static void ApplicationPause(bool paused)
+		{
+			foreach (Behaviour b in LiveBehaviours())
+				if (b.live && Messages.Find(b.GetType(), "OnApplicationPause", 1) != null) Messages.Call(b, "OnApplicationPause", paused);
+		}
+
 		static Behaviour[] LiveBehaviours()
 		{
 			List<Behaviour> list = new List<Behaviour>();
