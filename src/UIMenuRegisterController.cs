@@ -82,12 +82,15 @@ public class UIMenuRegisterController : MonoBehaviour
 	public void Deactivate()
     {
 		// The group forbids an all-off state, so switch-off is allowed briefly to clear both
-		// consent toggles and then forbidden again.
+		// consent toggles and then forbidden again. Clearing the agreed toggle reports false to
+		// its handler, so the choice made is kept for the registration that reads it afterwards.
+		bool accepted = conditionAccepted;
 		agreedToggle.group.allowSwitchOff = true;
         agreedToggle.isOn = false;
         disagreedToggle.isOn = false;
 		agreedToggle.group.allowSwitchOff = false;
         conditionToggle.isOn = false;
+		conditionAccepted = accepted;
     }
     
     private void ResetUI()

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
@@ -48,6 +50,18 @@ public class MenuTests
 		Assert.Contains("toggle AgreeToggle: [x]", form);
 		Assert.Contains("toggle DisagreeToggle: [ ]", form);
 		Assert.Contains("text NameLabel: " + nick, Play("click RegisterButton", "wait 1"));
+		Assert.True(ConsentAtTheWebApi(mail));
+		string declined = TestGame.Mail("declined");
+		Play("click ProfileButton", "click LogoutButton", "click StartButton", "click RegisterButton", "type EmailField " + declined, "type NicknameField " + Nick(),
+			"type PasswordField pw", "toggle ConditionsToggle", "toggle DisagreeToggle", "click RegisterButton", "wait 1");
+		Assert.False(ConsentAtTheWebApi(declined));
+	}
+
+	/// <summary>The consent the web API stand-in keeps for this account, read from its saved state.</summary>
+	static bool ConsentAtTheWebApi(string mail)
+	{
+		using (JsonDocument state = JsonDocument.Parse(File.ReadAllText(Path.Combine(PlayerPrefs.Folder, "gameapi.json"))))
+			return state.RootElement.GetProperty("Users").EnumerateArray().Single(u => u.GetProperty("Mail").GetString() == mail).GetProperty("Consent").GetBoolean();
 	}
 
 	[Fact]
