@@ -224,7 +224,7 @@ public class GameConsole
 		return ColorNames.OrderBy(n => Mathf.Abs(n.Value.r - c.r) + Mathf.Abs(n.Value.g - c.g) + Mathf.Abs(n.Value.b - c.b)).First().Key;
 	}
 
-	/// <summary>A shown control that takes no clicks, or that its groups dim (as a pressed minigame button).</summary>
+	/// <summary>A shown control that takes no clicks, or that its groups dim to half or less (a pressed minigame button, the demo's info button while the pins are hidden).</summary>
 	static string State(Selectable s)
 	{
 		float alpha = 1f;
@@ -233,7 +233,7 @@ public class GameConsole
 			CanvasGroup group = t.GetComponent<CanvasGroup>();
 			if (group != null) alpha *= group.alpha;
 		}
-		return (IsClickable(s) ? "" : " (disabled)") + (alpha < 0.5f ? " (dimmed)" : "");
+		return (IsClickable(s) ? "" : " (disabled)") + (alpha <= 0.5f ? " (dimmed)" : "");
 	}
 
 	static void Describe(Transform t, StringBuilder b)
