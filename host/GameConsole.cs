@@ -161,23 +161,30 @@ public class GameConsole
 		SpawnPool pool = PoolManager.Pools["entities"];
 		if (player == null || !player.CanCollide || pool == null) return;
 		MegaShapeFollow follow = craft.GetComponent<MegaShapeFollow>();
-		MegaShape path = follow.Targets[0].shape;
-		float length = path.splines[0].length;
 		b.Append("craft: angle ").Append(Angle(follow.rotate.z)).Append('\n');
 		var ahead = new List<KeyValuePair<float, string>>();
 		foreach (Transform t in pool)
 		{
 			Collider block = t.GetComponentInChildren<Collider>();
 			if (block == null || block.GetComponentsInChildren<Renderer>(false).Length == 0) continue;
-			Vector3 position = block.transform.position, heading;
-			float alpha = follow.Alpha;
-			for (int i = 0; i < 3; i++) alpha += Vector3.Dot(position - path.InterpCurve3D(0, alpha, out heading), heading.normalized) / length;
-			Vector3 point = path.InterpCurve3D(0, alpha, out heading);
-			Vector3 at = Quaternion.Inverse(Quaternion.LookRotation(heading, path.transform.up)) * (position - point);
-			float distance = (alpha - follow.Alpha) * length;
-			if (distance > 0f) ahead.Add(new KeyValuePair<float, string>(distance, Kind(t.GetComponent<EntityController>().EnergyType) + " at angle " + Angle(Mathf.Atan2(at.x, -at.y) * Mathf.Rad2Deg)));
+			int angle;
+			float distance = AlongPath(follow, block.transform.position, out angle);
+			if (distance > 0f) ahead.Add(new KeyValuePair<float, string>(distance, Kind(t.GetComponent<EntityController>().EnergyType) + " at angle " + angle));
 		}
 		foreach (KeyValuePair<float, string> e in ahead.OrderBy(e => e.Key)) b.Append("ahead ").Append(Mathf.RoundToInt(e.Key)).Append(": ").Append(e.Value).Append('\n');
+	}
+
+	/// <summary>How far along the path a point lies from the follower, and its angle around the tunnel where the path runs by it.</summary>
+	static float AlongPath(MegaShapeFollow follow, Vector3 position, out int angle)
+	{
+		MegaShape path = follow.Targets[0].shape;
+		float length = path.splines[0].length, alpha = follow.Alpha;
+		Vector3 heading;
+		for (int i = 0; i < 3; i++) alpha += Vector3.Dot(position - path.InterpCurve3D(0, alpha, out heading), heading.normalized) / length;
+		Vector3 at = position - path.InterpCurve3D(0, alpha, out heading);
+		at = Quaternion.Inverse(Quaternion.LookRotation(heading, path.transform.up)) * at;
+		angle = Angle(Mathf.Atan2(at.x, -at.y) * Mathf.Rad2Deg);
+		return (alpha - follow.Alpha) * length;
 	}
 
 	/// <summary>Degrees around the tunnel from its bottom, -180 .. 180.</summary>
@@ -219,6 +226,7 @@ public class GameConsole
 		return image.sprite.name + (tint == "white" ? "" : " " + tint) + (Mathf.Abs(scale - 1f) < 0.005f ? "" : " x" + scale.ToString("0.00", CultureInfo.InvariantCulture));
 	}
 
+	/// <summary>The nearest of the named colours.</summary>
 	static string ColorName(Color c)
 	{
 		return ColorNames.OrderBy(n => Mathf.Abs(n.Value.r - c.r) + Mathf.Abs(n.Value.g - c.g) + Mathf.Abs(n.Value.b - c.b)).First().Key;
