@@ -242,11 +242,13 @@ public static class MenuScene
 
 		Text unlocked = Label(view, "AchievementsLabel", null);
 		List<UIAchievementItem> items = new List<UIAchievementItem>();
+		Material greyscale = new Material { name = "Greyscale" };	// the material asset every icon is given
 		for (int id = 1; id <= 7; id++)
 		{
 			GameObject item = UI("Achievement" + id, view);
 			UIAchievementItem achievementItem = item.AddComponent<UIAchievementItem>();
 			Image itemIcon = UI("Icon", item, typeof(Image)).GetComponent<Image>();
+			itemIcon.material = greyscale;
 			Button(item, "AchievementButton" + id, "achievement_" + id + "_name", controller, "OnAchievementSelected", achievementItem);
 			GameObject infoGroup = UI("Info", item, typeof(CanvasGroup));
 			Label(infoGroup, "Description", "achievement_" + id + "_description");

@@ -10,7 +10,7 @@ public class NetworkServiceController : MonoBehaviour
 	
 	private const string DefaulControllerName = "Default Network Service Controller";
 	
-	const string baseUrl = "http://api.arcadegame.example/API/";
+	const string baseUrl = "https://api.arcadegame.example/API/";
 	
 	private static NetworkServiceController sharedController;
 	
@@ -174,7 +174,7 @@ public class NetworkServiceController : MonoBehaviour
 	
 	public void getAchievements(string user_token, ConnectionDelegate successDelegate = null, ConnectionDelegate failureDelegate = null)
 	{
-		string baseUrl 	= "http://api.arcadegame.example/API/";
+		string baseUrl 	= "https://api.arcadegame.example/API/";
 		string url 		= baseUrl+"getAchievements";
 		WWWForm form = new WWWForm();
 		form.AddField("user_token", user_token);
@@ -184,7 +184,7 @@ public class NetworkServiceController : MonoBehaviour
 	
 	public void getHighscore(string position, string entries, ConnectionDelegate successDelegate = null, ConnectionDelegate failureDelegate = null)
 	{
-		string baseUrl 	= "http://api.arcadegame.example/API/";
+		string baseUrl 	= "https://api.arcadegame.example/API/";
 		string url 		= baseUrl + "getHighscore";
 		WWWForm form = new WWWForm();
 		form.AddField("position", position);
@@ -215,7 +215,7 @@ public class NetworkServiceController : MonoBehaviour
 	
 	public void changePassword(string email, string password, ConnectionDelegate successDelegate = null, ConnectionDelegate failureDelegate = null)
 	{
-		string baseUrl 	= "http://api.arcadegame.example/API/";
+		string baseUrl 	= "https://api.arcadegame.example/API/";
 		string url 		= baseUrl + "changePassword";
 		WWWForm form = new WWWForm();
 		form.AddField("email", email);
@@ -248,7 +248,7 @@ public class NetworkServiceController : MonoBehaviour
 	public void CancelCurrentRequest()
 	{
 		userCanceled = true;
-		StopCoroutine("PostCoroutine");
+		StopAllCoroutines();
 	}
 	
 	public static string EncryptMD5(string input)

@@ -33,13 +33,15 @@ public class UIAchievementItem : MonoBehaviour {
     }
 
     public void Awake() {
+        // Each item greys its own copy of the icon's material, not the one the images share.
+        if (iconImage != null) iconImage.material = new Material(iconImage.material);
         UpdateView();
     }
 
     public void UpdateView() {
         if (iconImage != null && achievement != null) {
             // Percent 0 gives an effect amount of 1 and 100 gives 0, so a half-done achievement
-            // (50) sets 0.5. This writes to the image's material.
+            // (50) sets 0.5. This writes to the item's own copy of the image's material.
             iconImage.material.SetFloat("_EffectAmount", 1 - (achievement.Percent * 0.01f));
         }
 

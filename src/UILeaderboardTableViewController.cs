@@ -139,12 +139,13 @@ public class UILeaderboardTableViewController : MonoBehaviour, UITableViewDataSo
             foreach (UIAchievementItem item in visibleAchievements)
             {
                 // Replaces each item's achievement with the user's status; a null status is
-                // skipped and not counted.
-                item.Achievement = currentUser.GetAchievementStatus(item.Achievement);
-                if (item.Achievement == null)
+                // skipped, leaving the item's own achievement, and not counted.
+                Achievement status = currentUser.GetAchievementStatus(item.Achievement);
+                if (status == null)
                 {
                     continue;
                 }
+                item.Achievement = status;
 
                 if (item.Achievement.Percent == 100)
                 {

@@ -130,7 +130,7 @@ public class UIMenuCoordinator : MonoBehaviour
 	public void ChangeState(UIMenuCoordinator.StateNames nextState)
 	{
         StopCoroutine("PerformChangeState");
-        StartCoroutine(PerformChangeState(nextState));
+        StartCoroutine("PerformChangeState", nextState);
 	}
 
     private IEnumerator PerformChangeState(UIMenuCoordinator.StateNames nextState)
@@ -596,6 +596,7 @@ public class UIMenuCoordinator : MonoBehaviour
     {
         Unsubscribe(UIAlertController.AlertButtonWasPressedNotification, "ConfirmButtonPressed");
         Unsubscribe(UIAlertController.AlertButtonTwoWasPressedNotification, "CancelButtonPressed");
+        Unsubscribe(UIAlertController.AlertButtonWasPressedNotification, "CancelButtonPressed");
 
 
         Unsubscribe("AutoLoginDidSucceed", "LoginSucceeded");

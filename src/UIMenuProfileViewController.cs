@@ -50,7 +50,7 @@ public class UIMenuProfileViewController : MonoBehaviour
         
 		rankLabel.text = Localization.Get("profile_rank_" + (int)user.UserRank);
 		
-		int rankId = (int)user.UserRank;
+		int rankId = (int)user.UserRank + 1;
 		int rankTotalCount = 6;
 		string rankUnlockText = Localization.Get("profile_unlocked");
 		rankListUnlockedLabel.text = string.Format(rankUnlockText, rankId, rankTotalCount);

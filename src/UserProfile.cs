@@ -174,13 +174,13 @@ public class UserProfile
 		sb.Append(up.HighScore);
 		sb.Append(pairSeparator);
 		
-		sb.Append("Achievements");
-		sb.Append(keyValueSeparator);
 		for (int i = 0; i < up.Achievements.Count; ++i)
 		{
+			sb.Append("Achievements");
+			sb.Append(keyValueSeparator);
 		    sb.Append(Achievement.Serialize(up.Achievements[i]));
+			sb.Append(pairSeparator);
 		}
-		sb.Append(pairSeparator);
 		
 		
 		sb.Append("UnlockedExtra");
@@ -200,7 +200,7 @@ public class UserProfile
 		
 		foreach (string line in lines)
 		{
-			string[] pair	= line.Split(keyValueSeparator); //sep must be =
+			string[] pair	= line.Split(keyValueSeparator, 2); //sep must be =
 			if (pair.Length != 2) continue; //invalid
 			SetValue(up, pair[0], pair[1]);
 		}
@@ -233,10 +233,9 @@ public class UserProfile
 	    foreach (Achievement record in Achievements)
 	    {
 			if (record == null) continue;
-	        if (record.ID == status.ID && record.Percent < status.Percent) 
+	        if (record.ID == status.ID) 
 	        {
-	            record.Percent = status.Percent;
-	            Dirty = true;
+	            if (record.Percent < status.Percent) { record.Percent = status.Percent; Dirty = true; }
 				return;
 	        }
 	    }

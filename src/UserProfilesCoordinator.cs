@@ -610,7 +610,7 @@ public class UserProfilesCoordinator : MonoBehaviour {
 			return;
 		}
 
-		NetworkServiceController.setUserScore( CurrentUser.Token, CurrentUser.HighScore.ToString(), SetUserScoreSucceeded, SetUserScoreFailed);
+		NetworkServiceController.setUserScore( user.Token, user.HighScore.ToString(), SetUserScoreSucceeded, SetUserScoreFailed);
 	}
 	
 	public void SetUserScoreSucceeded( NetworkServiceController NSC ){
@@ -743,8 +743,10 @@ public class UserProfilesCoordinator : MonoBehaviour {
 		long highScore = 0;
 		long.TryParse(userHighScore, out highScore);
 		
-		CurrentUser.HighScore = highScore;
-		CurrentUser.Dirty = true;
+		if (CurrentUser != null) {
+			CurrentUser.HighScore = highScore;
+			CurrentUser.Dirty = true;
+		}
 		
 		Notify(GetUserHighScoreSuccessEvent);
 	}
@@ -852,7 +854,7 @@ public class UserProfilesCoordinator : MonoBehaviour {
 				return false;
 			}
 			
-			if (position == currentPosition) {
+			if (position == currentPosition && CurrentUser != null) {
 				CurrentUser.Name = userTmp;
 				CurrentUser.Dirty = true;
 				SaveDirtyUsers();
@@ -972,7 +974,7 @@ public class UserProfilesCoordinator : MonoBehaviour {
 	*/
 	
 	public void SetAchievementStatus( Achievement status ){
-		if (currentUser == null) {
+		if (CurrentUser == null) {
 			return;
 		}
 		CurrentUser.SetAchievementStatus(status);

@@ -113,10 +113,15 @@ public class MenuTests
 	public void TheStoredUserIsSignedInAtTheNextStart()
 	{
 		string nick = Nick();
-		Register(TestGame.Mail("auto"), nick);
+		Register(TestGame.Mail("auto=stored"), nick);
+		UserProfile user = UserProfilesCoordinator.DefaultCoordinator.CurrentUser;
+		user.SetAchievementStatus(new Achievement { ID = Achievement.Type.ACHIEVEMENT_1, Name = "One", Percent = 40 });
+		user.SetAchievementStatus(new Achievement { ID = Achievement.Type.ACHIEVEMENT_2, Name = "Two", Percent = 100 });
+		UserProfilesCoordinator.DefaultCoordinator.SaveDirtyUsers();
 		TestGame.NewRun();
 		console = GameConsole.Start();
 		Assert.Contains("text NameLabel: " + nick, Play("click StartButton", "wait 1"));
+		Assert.Equal(new[] { 40, 100 }, UserProfilesCoordinator.DefaultCoordinator.CurrentUser.Achievements.Take(2).Select(a => a.Percent));
 	}
 
 	[Fact]
@@ -148,6 +153,12 @@ public class MenuTests
 		try { Play("click HomepageButton"); }
 		finally { Console.SetOut(was); }
 		Assert.Contains("[OpenURL] http://www.themepark.example/en", output.ToString());
+		Probe leaderboard = Probe.Listen(UserProfilesCoordinator.GetUserHighScoreNotFoundEvent);
+		Assert.Equal("", leaderboard.Run(() =>
+		{
+			UIMenuCoordinator.SharedInstance.ChangeState(UIMenuCoordinator.StateNames.Leaderboard);
+			UIMenuCoordinator.SharedInstance.ChangeState(UIMenuCoordinator.StateNames.MainMenu);
+		}));
 	}
 
 	[Fact]
@@ -169,8 +180,11 @@ public class MenuTests
 	{
 		string nick = Nick();
 		Register(TestGame.Mail("board"), nick);
-		Assert.Contains("text AchievementsLabel: Achievements unlocked: 0/7", Play("click LeaderboardButton"));
 		UserProfilesCoordinator profiles = UserProfilesCoordinator.DefaultCoordinator;
+		profiles.SetAchievementStatus(new Achievement { ID = Achievement.Type.ACHIEVEMENT_3, Name = "Three", Percent = 100 });
+		Assert.Contains("text AchievementsLabel: Achievements unlocked: 1/7", Play("click LeaderboardButton"));
+		foreach (UIAchievementItem item in UnityEngine.Object.FindObjectsOfType(typeof(UIAchievementItem)))
+			Assert.Equal(item.Achievement.Percent == 100 ? 0f : 1f, item.GetComponentsInChildren<UnityEngine.UI.Image>()[0].material.GetFloat("_EffectAmount"));
 		profiles.CurrentUser.HighScore = 1;
 		profiles.SetUserScore(profiles.CurrentUser);
 		Engine.Run(0.1f);

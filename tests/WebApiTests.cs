@@ -15,7 +15,7 @@ public class WebApiTests
 		profiles = TestGame.Services();
 		probe = Probe.Listen(Coordinator.MailRegSuccessEvent, Coordinator.MailRegFailEvent, Coordinator.MailRegInUseEvent, Coordinator.MailRegNickInUseEvent,
 			Coordinator.MailLoginSuccessEvent, Coordinator.MailLoginFailEvent, Coordinator.MailLoginWrongUPEvent, Coordinator.MailLoginMustVerifyEvent,
-			Coordinator.GetUserInfoSuccessEvent, Coordinator.SetUserScoreSuccessEvent, Coordinator.GetUserHighScoreSuccessEvent,
+			Coordinator.GetUserInfoSuccessEvent, Coordinator.SetUserScoreSuccessEvent, Coordinator.GetUserHighScoreSuccessEvent, Coordinator.GetHighScoreSuccessEvent,
 			Coordinator.SetAchievStatusSuccessEvent, Coordinator.GetAchievSuccessEvent, Coordinator.ResetPWDSuccessEvent, Coordinator.ResetPWDNotFoundEvent);
 	}
 
@@ -76,6 +76,27 @@ public class WebApiTests
 		Assert.Empty(again.CurrentUser.Achievements);
 		Assert.Equal(Coordinator.GetAchievSuccessEvent, next.Run(() => again.GetAchievements()));
 		Assert.Equal(100, again.CurrentUser.GetAchievementStatus(earned).Percent);
+		next.Run(() => again.GetAchievements());
+		Assert.Single(again.CurrentUser.Achievements);
+	}
+
+	[Fact]
+	public void NoAnswerReachesACancelledRequestOrALoggedOutUser()
+	{
+		string mail = TestGame.Mail("stale");
+		probe.Run(() => profiles.RegisterWithMail(mail, "pw", "T" + mail.Substring(6, 8), true));
+		profiles.CurrentUser.HighScore = 7;
+		probe.Run(() => profiles.SetUserScore(profiles.CurrentUser));
+		probe.Run(() => profiles.GetUserHighScore(10));
+		int position = profiles.UserPosition;
+		profiles.Logout();
+		Assert.Equal(Coordinator.GetHighScoreSuccessEvent, probe.Run(() => profiles.GetHighScore(position - 1, 10)));
+		Assert.Equal(Coordinator.GetHighScoreSuccessEvent, probe.Run(() =>
+		{
+			profiles.LoginWithMail(mail, "pw");
+			profiles.CancelCurrentRequest();
+			profiles.GetHighScore(0, 10);
+		}));
 	}
 
 	[Fact]

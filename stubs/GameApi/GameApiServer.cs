@@ -1,4 +1,4 @@
-// Stand-in for the game's web API at http://api.arcadegame.example/API/..., the server that
+// Stand-in for the game's web API at https://api.arcadegame.example/API/..., the server that
 // src/NetworkServiceController.cs posts to and src/UserProfilesCoordinator.cs reads answers from.
 // A small HTTP server on 127.0.0.1 (HttpListener) that computes each answer from the requests it
 // has had: accounts (mail, the MD5 password text as the client sends it, nickname, facebook id,
@@ -7,7 +7,7 @@
 // saved-data folder (UnityEngine.PlayerPrefs.Folder as it is at Start), read at Start and written
 // after each request that changes them.
 //
-// Contract: the engine stand-in's WWW replaces "http://api.arcadegame.example" with the value of
+// Contract: the engine stand-in's WWW replaces "https://api.arcadegame.example" with the value of
 // the environment variable ARCADE_API_URL (this server's BaseUrl, e.g. "http://127.0.0.1:5080")
 // and keeps the path "/API/<endpoint>". Fields come from the query string and, for POST, from an
 // application/x-www-form-urlencoded body. Every known endpoint answers 200 with a JSON object

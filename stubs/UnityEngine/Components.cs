@@ -31,8 +31,10 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public int renderQueue = 2000;
 		public Material() { }
-		public Material(Material source) { color = source.color; renderQueue = source.renderQueue; name = source.name; }
-		public void SetFloat(string property, float value) { }
+		public Material(Material source) { color = source.color; renderQueue = source.renderQueue; name = source.name; floats = new Dictionary<string, float>(source.floats); }
+		readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+		public void SetFloat(string property, float value) { floats[property] = value; }
+		public float GetFloat(string property) { float value; floats.TryGetValue(property, out value); return value; }
 		public void SetTexture(string property, Texture value) { }
 		public void SetVector(string property, Vector4 value) { }
 	}

@@ -27,7 +27,7 @@ namespace UnityEngine
 
 	public class WWW : IDisposable
 	{
-		const string ApiHost = "http://api.arcadegame.example";
+		const string ApiHost = "https://api.arcadegame.example";
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
 
 		public string url { get; private set; }
