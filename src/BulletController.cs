@@ -45,10 +45,11 @@ public class BulletController : MonoBehaviour
 	{
 		float delta = this.followController.Alpha - this.initialAlpha;
 	
-		// Progress is measured in spline alpha from the spawn point, not in world distance.
-		if (delta > this.despawnAlphaThreshold)
+		// Progress is measured in spline alpha from the spawn point, not in world distance; a shot
+		// clamped at the spline's end goes too.
+		if (delta > this.despawnAlphaThreshold || this.followController.Alpha >= 1.0f)
 		{
-			this.StartCoroutine(this.DestroySelf());
+			this.StartCoroutine("DestroySelf");
 		}
 	}
 	
@@ -111,6 +112,6 @@ public class BulletController : MonoBehaviour
 	void DidStartCollidingWithBullet()
 	{
 		this.StopCoroutine("DestroySelf");
-		this.StartCoroutine(this.DestroySelf());
+		this.StartCoroutine("DestroySelf");
 	}
 }

@@ -213,7 +213,7 @@ public class ExtruderController : MonoBehaviour
 				NotificationCenter.DefaultCenter.PublishNotification(
 					new Notification(this, ExtruderWillRemoveSectionNotification));
 
-				for (int i = 0; i < toRemove.Count; i ++)
+				for (int i = toRemove.Count - 1; i >= 0; i --)
 				{
 					int index = toRemove[i];
 					this.sections.RemoveAt(index);

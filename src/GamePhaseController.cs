@@ -45,7 +45,7 @@ public class GamePhaseController : MonoBehaviour
 		controlledCamera.enabled = false;
 		// Clearing the tag keeps Camera.main from finding an inactive phase's camera; Prepare tags
 		// it back.
-		controlledCamera.tag = string.Empty;
+		controlledCamera.tag = "Untagged";
 		
 		AudioListener[] listeners = GetComponentsInChildren<AudioListener>();
 		// Only the first listener found is controlled; others keep their own state.
@@ -83,7 +83,7 @@ public class GamePhaseController : MonoBehaviour
 		if(controlledCamera != null) 
 		{
 			controlledCamera.enabled = false;
-			controlledCamera.tag = string.Empty;
+			controlledCamera.tag = "Untagged";
 		}
 		
 		if(controllerAudioListener != null) controllerAudioListener.enabled = false;

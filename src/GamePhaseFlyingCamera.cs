@@ -75,16 +75,18 @@ public class GamePhaseFlyingCamera: MonoBehaviour
 	#region public
 	/// <summary>
 	/// Any running shake is stopped first, so a new hit restarts the shake rather than stacking
-	/// offsets; passing false only cancels it. String-based StartCoroutine is needed here because
-	/// StopCoroutine by name only stops coroutines started by name.
+	/// offsets; passing false leaves a running shake to end at its rest position. String-based
+	/// StartCoroutine is needed here because StopCoroutine by name only stops coroutines started
+	/// by name.
 	/// </summary>
 	public void StartShaking(bool processCollision, float magnitudeFactor)
 	{
+		if (!processCollision)
+			return;
 		StopCoroutine("ShakePeriodic");
 		StopCoroutine("ShakePerlin");
 		
-		if (processCollision)
-			StartCoroutine("ShakePerlin", magnitudeFactor);
+		StartCoroutine("ShakePerlin", magnitudeFactor);
 	}
 	#endregion
 
@@ -186,7 +188,8 @@ public class GamePhaseFlyingCamera: MonoBehaviour
 		GamePhaseFlyingController flyingController = (GamePhaseFlyingController)notification.Publisher;
 		float duration = flyingController.gameoverDuration;
 		
-		StartCoroutine("PerformGameOverEffect", duration);
+		if (grayscaleController != null)
+			StartCoroutine("PerformGameOverEffect", duration);
 	}
 
 	void ProtectionStatusDidChangedEvent(Notification notification)
@@ -209,9 +212,8 @@ public class GamePhaseFlyingCamera: MonoBehaviour
 			fastVignetteComponent.enabled = true;
 
 			StopCoroutine("AnimateFastVignetteHelper");
-			// Started by reference while the stop above is by name, so a coroutine from an earlier
-			// freeze is not stopped by that call; it only ends once it sees the vignette disabled.
-			StartCoroutine(AnimateFastVignetteHelper());
+			// Started by name, so the stop above ends a coroutine from an earlier freeze.
+			StartCoroutine("AnimateFastVignetteHelper");
 		}
 	}
 

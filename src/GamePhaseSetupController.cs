@@ -8,7 +8,7 @@ using UnityEngine;
 public class GamePhaseSetupController : GamePhaseController
 {
     public static readonly string SetupPhaseWillBeginNotification = "SetupPhaseWillBegin";
-    public static readonly string SetupPhaseDidBeganNotification = "RepairPhaseDidBegan";
+    public static readonly string SetupPhaseDidBeganNotification = "SetupPhaseDidBegan";
 
     public MinigamesCoordinator minigamesCoordinator;
 

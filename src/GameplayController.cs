@@ -36,6 +36,7 @@ public class GameplayController : MonoBehaviour
     private bool onPause;
     private bool disableTouchInput;
     private bool onFreeze;
+    private Coroutine pauseAnimation;
 
     public GamePhases startPhase = GamePhases.None;
     
@@ -154,9 +155,8 @@ public class GameplayController : MonoBehaviour
 
     public void OnApplicationPause(bool paused)
     {
-        // currentPhase is dereferenced here, so pausing before the first phase has finished its
-        // fade throws.
-        if (paused && onPause == false && currentPhase.Phase == GamePhases.Flying)
+        // currentPhase is still null until the first phase has finished its fade.
+        if (paused && onPause == false && currentPhase != null && currentPhase.Phase == GamePhases.Flying)
         {
             TogglePauseState(false);
         }
@@ -216,10 +216,9 @@ public class GameplayController : MonoBehaviour
         {
             onFreeze = true;
 
-            // The string overload only stops coroutines started by name; the
-            // StartCoroutine(IEnumerator) calls in this class do not start one by name.
-            StopCoroutine("PauseGameAnimated");
-            StartCoroutine(PauseGameAnimated(0.3f, onFreeze));
+            // Kept, so the next time-scale animation stops this one instead of fighting it.
+            if (pauseAnimation != null) StopCoroutine(pauseAnimation);
+            pauseAnimation = StartCoroutine(PauseGameAnimated(0.3f, onFreeze));
 
             NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, GameHasBeenFreezedNotification));
         }
@@ -262,11 +261,12 @@ public class GameplayController : MonoBehaviour
 
         if (animated)
         {
-            StopCoroutine("PauseGameAnimated");
-            StartCoroutine(PauseGameAnimated(0.3f, onPause));
+            if (pauseAnimation != null) StopCoroutine(pauseAnimation);
+            pauseAnimation = StartCoroutine(PauseGameAnimated(0.3f, onPause));
         }
         else
         {
+            if (pauseAnimation != null) StopCoroutine(pauseAnimation);
             Time.timeScale = 0.0f;
         }
     }
@@ -346,8 +346,8 @@ public class GameplayController : MonoBehaviour
         {
             onFreeze = false;
 
-            StopCoroutine("PauseGameAnimated");
-            StartCoroutine(PauseGameAnimated(0.1f, onFreeze));
+            if (pauseAnimation != null) StopCoroutine(pauseAnimation);
+            pauseAnimation = StartCoroutine(PauseGameAnimated(0.1f, onFreeze));
 
             NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, GameHasBeenUnfreezedNotification));
         }
@@ -573,8 +573,9 @@ public class GameplayController : MonoBehaviour
         if (type == EntityController.EnergyTypes.Protection)
         {
             protectionController.Activate();
-            // Each protection pickup schedules its own deactivation, so an earlier pickup's timer
-            // can end a later pickup's protection early.
+            // A new pickup restarts the deactivation timer, so an earlier pickup's timer cannot
+            // end a later pickup's protection early.
+            CancelInvoke("DeactivateProtection");
             Invoke("DeactivateProtection", protectionDuration);
 
             controller.PlayCollectEffect();

@@ -31,12 +31,15 @@ public class MinigameQTEController : MinigameController
 	{
 		base.Activate(minigamesCoordinator, uiMinigamesCoordinator, duration);
 
-		// Store the initial position of the buttons
+		// Store the initial position of the buttons, before any round displaces them
 		int quantity = buttons.Length;
-		buttonsInitialPosition = new Vector3[quantity];
-		for (int index = 0; index < quantity; index++)
+		if (buttonsInitialPosition == null)
 		{
-			buttonsInitialPosition[index] = buttons[index].transform.position;
+			buttonsInitialPosition = new Vector3[quantity];
+			for (int index = 0; index < quantity; index++)
+			{
+				buttonsInitialPosition[index] = buttons[index].transform.position;
+			}
 		}
 
 		// Activate first animation

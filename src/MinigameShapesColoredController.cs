@@ -224,9 +224,9 @@ public class	MinigameShapesColoredController : MinigameController
 		// Fill up the sequence with diferent shapes
 		do
 		{
-			int type = Random.Range(0, shapesCount);
+			int type = (referenceShapesCount == 0) ? referenceShapeType : Random.Range(0, shapesCount);
 			// Skipping the reference type keeps the extra slots as other shapes. When no slot got
-			// the reference, it may be drawn here, so the round can still have a target.
+			// the reference, it is taken here, so the round always has a target.
 			if (type == referenceShapeType && referenceShapesCount != 0)
 			{
 				continue;

@@ -237,8 +237,8 @@ public class MinigameShapesController : MinigameController
 		// Second pass, fill the remaining positions with valid random shapes
 		do
 		{
-			// Get a random shape
-			int randomShapeType = Random.Range(0, shapesCount);
+			// Get a random shape, the reference one while none is placed
+			int randomShapeType = (referenceShapesCount == 0) ? referenceShapeType : Random.Range(0, shapesCount);
 			
 			// If the random shape is the reference shape and there are already reference shapes, skip it
 			if (randomShapeType == referenceShapeType && referenceShapesCount != 0)

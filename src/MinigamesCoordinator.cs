@@ -356,7 +356,7 @@ public class MinigamesCoordinator : MonoBehaviour
 		
 		// Stop current task and start a new one
 		StopCoroutine("ActivateMinigame");
-		StartCoroutine(ActivateMinigame());
+		StartCoroutine("ActivateMinigame");
 	}
 	
 	void UpdateView ()

@@ -43,13 +43,14 @@ public class MusicFader : MonoBehaviour {
         controlledAudioSource.Play();
 
         StopCoroutine("FadeInWorker");
-        StartCoroutine(FadeInWorker(fadeDuration));
+        StartCoroutine("FadeInWorker", fadeDuration);
     }
 
     public void Stop(float fadeDuration)
     {
+        StopCoroutine("FadeInWorker");
         StopCoroutine("FadeOutWorker");
-        StartCoroutine(FadeOutWorker(fadeDuration));
+        StartCoroutine("FadeOutWorker", fadeDuration);
     }
 
     public void SetVolume(float newValue) {

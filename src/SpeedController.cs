@@ -63,10 +63,10 @@ public class SpeedController : MonoBehaviour
 			
 			if (actualStage > 0)
 			{
-				// Above stage 0 the stage factor is taken off both parts before dividing. Example
-				// at stage 3: (1.6-1)/(2-1)=0.6.
-				intermediateActualSpeed -= stagesFactor[actualStage];
-				intermediateTopValue -= stagesFactor[actualStage];
+				// Above stage 0 the previous stage's speed is taken off both parts before dividing.
+				// Example at stage 3: (1.6-1)/(2-1)=0.6.
+				intermediateActualSpeed -= topValue * stagesFactor[actualStage - 1];
+				intermediateTopValue -= topValue * stagesFactor[actualStage - 1];
 			}
 			
 			actualStageFactor = Mathf.Clamp01(intermediateActualSpeed / intermediateTopValue);	
@@ -80,8 +80,8 @@ public class SpeedController : MonoBehaviour
 	
 	public void Stop(bool animated, float duration)
 	{
-		// Update stops smoothing while stopping is true; only the coroutine then moves the
-		// smoothed speed.
+		// Update stops smoothing while stopping is true; only the coroutine, or an unanimated stop
+		// at once, then moves the smoothed speed.
 		this.actualSpeed = 0;
 		this.actualStage = 0;
 	
@@ -93,6 +93,11 @@ public class SpeedController : MonoBehaviour
 		if (animated)
 		{
 			StartCoroutine(PerformAnimatedStop (duration));
+		}
+		else
+		{
+			this.actualSmoothSpeed = this.actualSpeed;
+			NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, DidStopNotification));
 		}
 	}
 	

@@ -60,7 +60,7 @@ public class UICollisionController : MonoBehaviour {
                     // Restarting stops an earlier flash so that its end cannot clear this one too
                     // soon.
                     StopCoroutine("PerformFlashFeedback");
-                    StartCoroutine(PerformFlashFeedback());
+                    StartCoroutine("PerformFlashFeedback");
                 }
             }
         }

@@ -94,7 +94,7 @@ public class UIFlyingPhaseInfoController : MonoBehaviour {
 
             actualStillTime = stillTime;
 
-            StartCoroutine(DisplayInfo());
+            StartCoroutine("DisplayInfo");
         }
     }
 
@@ -114,7 +114,7 @@ public class UIFlyingPhaseInfoController : MonoBehaviour {
 
         actualStillTime = stillTime;
 
-        StartCoroutine(DisplayInfo());
+        StartCoroutine("DisplayInfo");
     }
 
     private void SideMissionDidComplete(Notification notification) {
@@ -130,8 +130,9 @@ public class UIFlyingPhaseInfoController : MonoBehaviour {
         // stillTime.
         actualStillTime = sideStillTime;
 
-        // Earlier DisplayInfo runs are not stopped, so their LightOff can end this display early.
-        StartCoroutine(DisplayInfo());
+        // Earlier DisplayInfo runs are stopped, so their LightOff cannot end this display early.
+        StopCoroutine("DisplayInfo");
+        StartCoroutine("DisplayInfo");
     }
 
     private void GameHasBeenPausedEvent(Notification notification) {

@@ -51,7 +51,7 @@ public class UIShootFlashController : MonoBehaviour {
 				Color color = GameConfig.SharedInstance.GetColorForType(type);
 
 				this.StopCoroutine("PerformFlashFeedback");
-				this.StartCoroutine(PerformFlashFeedback(color));
+				this.StartCoroutine("PerformFlashFeedback", color);
 			}
 		}
 	}

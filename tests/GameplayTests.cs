@@ -48,12 +48,33 @@ public class GameplayTests
 		Assert.Equal(new[] { Failed, Completed }, results.received.Select(n => n.Name));
 		Until("text BriefingText: Tap the screen to switch the colour of your shield", 45f);
 		Assert.Equal(55, Mathf.RoundToInt(Shield.ActualShieldStatus * 100));
+
+		// played again, the same draw puts the ring at the same place: offsets do not add up
+		MinigameQTEController qte = GameplayController.SharedInstance.GetComponentsInChildren<MinigameQTEController>(true)[0];
+		Vector3[] placed = new Vector3[2];
+		for (int i = 0; i < 2; i++)
+		{
+			UnityEngine.Random.InitState(1);
+			qte.Activate(null, null, 0.3f);
+			placed[i] = qte.transform.parent.Find("QTEButton").position;
+			qte.Deactivate(0f);
+		}
+		Assert.Equal(placed[0], placed[1]);
 	}
 
 	[Fact]
 	public void TapsSwitchTheShieldWhoseColourDecidesWhatIsCollectedAndWhatHits()
 	{
 		ToFlight();
+		// a hit's shake, then energy collected while it runs: the camera still comes back to rest
+		GamePhaseFlyingCamera camera = GameObject.Find("FlyingCamera").GetComponent<GamePhaseFlyingCamera>();
+		Vector3 rest = camera.transform.localPosition;
+		camera.StartShaking(true, 1f);
+		Play("wait 0.2");
+		camera.StartShaking(false, 1f);
+		Play("wait 1");
+		Assert.Equal(rest, camera.transform.localPosition);
+
 		Assert.Contains("image ShieldPositive: Plus blue", Play("tap 360 1200"));	// above the valid height: no switch
 		Assert.Contains("image ShieldNegative: Minus red", Play("tap 360 300"));
 
@@ -79,6 +100,15 @@ public class GameplayTests
 		Assert.True(repair.Contains("text Energy: 30%"), repair);
 		Assert.Contains("text Title: Repair the shield!", repair);
 
+		// two results at once change the minigame once
+		Probe appeared = Probe.Listen(MinigameButton.ButtonWillAppearNotification);
+		for (int i = 0; i < 2; i++) NotificationCenter.DefaultCenter.PublishNotification(new Notification(null, Failed));
+		Play("wait 0.5");
+		repair = Until(Playable, 5f);
+		List<string> kinds = Regex.Matches(repair, @"button (Number|Shape|Answer)Button\d").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+		Assert.Single(kinds.Distinct());
+		Assert.Equal(kinds.Count, appeared.hits);
+
 		Probe results = Probe.Listen(Completed, Failed);
 		Assert.Contains("text Energy: 30%", Play("click " + Wrong(repair)));
 		foreach (string button in Solve(Until(Playable, 5f))) Play("click " + button);
@@ -87,6 +117,14 @@ public class GameplayTests
 		Until("text BriefingText: Collect the energy of your shield's colour", 60f);
 		Assert.Equal(1, GameplayController.SharedInstance.PlaythroughFlyingPhaseTimes);
 		Assert.Equal(40, Mathf.RoundToInt(Shield.ActualShieldStatus * 100));
+
+		// a draw that leaves the first pass without the shape asked for still shows one
+		MinigameShapesController shapes = GameplayController.SharedInstance.GetComponentsInChildren<MinigameShapesController>(true)[0];
+		shapes.Reset();
+		UnityEngine.Random.InitState(1016);
+		shapes.Activate(null, null, 0f);
+		Assert.Contains(shapes.transform.parent.GetComponentsInChildren<MinigameShapesButton>(true), b => b.GetComponent<CanvasGroup>().alpha == 1f
+			&& shapes.InstructionText == string.Format(Localization.Get("minigame_shapes"), Localization.Get("minigame_" + b.ShapeType.ToString().ToLowerInvariant() + "s")));
 	}
 
 	[Fact]

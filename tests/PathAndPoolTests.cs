@@ -40,6 +40,14 @@ public class PathAndPoolTests
 		// The bend starts at pivotKnotIndex 2, so the first 50 units still run straight along the knots' z line.
 		Assert.True((player.transform.position - new Vector3(0f, 0f, travelled)).magnitude < 0.1f, "off the knot line: " + player.transform.position);
 		Assert.True(Vector3.Angle(player.transform.forward, Vector3.forward) < 1f);
+
+		// The trail runs ahead; a long frame leaves several sections behind at once, and all of them go.
+		target.StartFollow(40f);
+		for (int i = 0; i < 60; i++) Engine.Step(Dt);
+		Engine.Step(1f);
+		List<TrailSection> sections = (List<TrailSection>)typeof(ExtruderController).GetField("sections", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ExtruderController.SharedInstance);
+		Assert.True(sections.Count > 10);
+		Assert.DoesNotContain(sections, s => follow.Alpha - s.alpha > ExtruderController.SharedInstance.threshold);
 	}
 
 	[Fact]

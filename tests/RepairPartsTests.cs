@@ -5,7 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The no-blocks side mission and the four number minigames of the repair phase.</summary>
+/// <summary>The no-blocks side mission, the four number minigames of the repair phase, and the
+/// phases' music fader and speed stop, each on its own.</summary>
 public class RepairPartsTests
 {
 	const string Completed = "MinigameCompleted", Failed = "MinigameFailed";
@@ -63,6 +64,29 @@ public class RepairPartsTests
 		minigame.Activate(null, null, 0.5f);
 		sorted = Shown(minigame).OrderBy(b => order * b.NumberValue).ToArray();
 		Assert.Equal(new[] { "", "", Completed }, sorted.Select(b => probe.Run(() => Press(b))));
+	}
+
+	[Fact]
+	public void MusicStoppedWhileFadingInEndsSilent()
+	{
+		MusicFader music = new GameObject("music", typeof(AudioSource)).AddComponent<MusicFader>();
+		Engine.Run(0.1f);
+		music.Play(1f);
+		Engine.Run(0.2f);
+		music.Stop(0.2f);
+		Engine.Run(1.5f);
+		Assert.False(music.IsPlaying());
+		Assert.Equal(0f, music.GetComponent<AudioSource>().volume);
+	}
+
+	[Fact]
+	public void AnUnanimatedSpeedStopStopsAtOnce()
+	{
+		SpeedController speed = new GameObject("speed").AddComponent<SpeedController>();
+		Engine.Run(1f);
+		Probe probe = Probe.Listen(SpeedController.DidStopNotification);
+		Assert.Equal(SpeedController.DidStopNotification, probe.Run(() => speed.Stop(false, 1f)));
+		Assert.Equal(0f, speed.GetActualSpeed());
 	}
 
 	static void Collide(EntityController.EnergyTypes type)
