@@ -150,7 +150,7 @@ public class GamePhaseFlyingCamera: MonoBehaviour
 
 	/// <summary>
 	/// Shake happens only when the hit's energy type mismatches the shield: in Survival a positive
-	/// shield shakes on TypeB and a negative one on TypeA, and None always shakes. In Shooter a
+	/// shield shakes on TypeB and a negative one on TypeA, and Generic always shakes. In Shooter a
 	/// Protection hit shakes at a fifth of full strength.
 	/// </summary>
 	void EntityDidCollideWithPlayerEvent(Notification notification)

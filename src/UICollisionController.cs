@@ -31,7 +31,7 @@ public class UICollisionController : MonoBehaviour {
     }
 
     /// <summary>
-    /// The flash shows on every hit outside Standard mode. In Standard mode a TypeC entity always
+    /// The flash shows on every hit outside Survival mode. In Survival mode a Generic entity always
     /// flashes, a TypeB only while the shield is positive, and a TypeA only while it is not.
     /// </summary>
     private void EntityDidCollideWithPlayerEvent(Notification notification) {
