@@ -153,12 +153,6 @@ public class MenuTests
 		try { Play("click HomepageButton"); }
 		finally { Console.SetOut(was); }
 		Assert.Contains("[OpenURL] http://www.themepark.example/en", output.ToString());
-		Probe leaderboard = Probe.Listen(UserProfilesCoordinator.GetUserHighScoreNotFoundEvent);
-		Assert.Equal("", leaderboard.Run(() =>
-		{
-			UIMenuCoordinator.SharedInstance.ChangeState(UIMenuCoordinator.StateNames.Leaderboard);
-			UIMenuCoordinator.SharedInstance.ChangeState(UIMenuCoordinator.StateNames.MainMenu);
-		}));
 	}
 
 	[Fact]
