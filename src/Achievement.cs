@@ -40,7 +40,7 @@ public class Achievement {
         set {
             // Any value outside -1..7 becomes None, including Length (8), so a bad stored ID never
             // reaches the field.
-            if ((int)value >= 8 || (int)value < -1) {
+            if (value >= Achievement.Type.Length || value < Achievement.Type.None) {
                 this.id = Achievement.Type.None;
                 return;
             }
@@ -116,15 +116,14 @@ public class Achievement {
     /// Unknown or null keys are ignored.
     /// </summary>
     public static void SetValue(Achievement a, string key, string value) {
-        string text = key;
-        if (text != null) {
-            if (!(text == "achievement_ID")) {
-                if (!(text == "achievement_Name")) {
-                    if (text == "achievement_Percent") {
-                        int id = -1;
+        if (key != null) {
+            if (!(key == "achievement_ID")) {
+                if (!(key == "achievement_Name")) {
+                    if (key == "achievement_Percent") {
+                        int percent = -1;
                         // If parsing fails, TryParse overwrites the -1 with 0.
-                        int.TryParse(value, out id);
-                        a.Percent = id;
+                        int.TryParse(value, out percent);
+                        a.Percent = percent;
                         return;
                     }
                 } else {
@@ -132,9 +131,9 @@ public class Achievement {
                     return;
                 }
             } else {
-                int id2 = -1;
-                int.TryParse(value, out id2);
-                a.ID = (Achievement.Type)id2;
+                int id = -1;
+                int.TryParse(value, out id);
+                a.ID = (Achievement.Type)id;
                 return;
             }
         }
