@@ -51,13 +51,13 @@ public class UIMenuProfileViewController : MonoBehaviour
 		rankLabel.text = Localization.Get("profile_rank_" + (int)user.UserRank);
 		
 		int rankId = (int)user.UserRank + 1;
-		int rankTotalCount = 6;
+		int rankTotalCount = (int)UserProfile.Rank.length;
 		string rankUnlockText = Localization.Get("profile_unlocked");
 		rankListUnlockedLabel.text = string.Format(rankUnlockText, rankId, rankTotalCount);
 		
 		// Clamped to 5 so the top rank does not index past RankTresholds; at rank 5 nextRankIndex
 		// equals the current rank and rankLength is 0.
-		int nextRankIndex = Mathf.Clamp((int)user.UserRank + 1, 0, 5);
+		int nextRankIndex = Mathf.Clamp((int)user.UserRank + 1, 0, (int)UserProfile.Rank.length - 1);
 		
 		int lowTreshold = UserProfile.RankTresholds[(int)user.UserRank];
 		int rankLength = UserProfile.RankTresholds[nextRankIndex] - lowTreshold;
@@ -65,7 +65,7 @@ public class UIMenuProfileViewController : MonoBehaviour
 		
 		// Only ranks 0 to 4 have a next threshold; dividing by a zero rankLength is avoided by the
 		// full-bar branch.
-		if ((int)user.UserRank < (int)6 - 1)
+		if ((int)user.UserRank < (int)UserProfile.Rank.length - 1)
 		{
 			// Example: thresholds 1000 and 3000 with XP 1500 give 500/2000, so the bar fills to
 			// 0.25.

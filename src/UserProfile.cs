@@ -17,8 +17,6 @@ public class UserProfile
 	private static readonly char	[] pairSeparator	= new char[] { ';' };
     private static readonly char	[] keyValueSeparator= new char[] { '=' };
 	
-	private static Dictionary<string, int> cm;		
-
 	public enum Rank 
 	{
 		unranked = 0,
@@ -107,8 +105,7 @@ public class UserProfile
 		{
             int i;
             
-            int rLength = (int)Rank.length;
-			for (i = 0; i < rLength; ++i)
+			for (i = 0; i < (int)Rank.length; ++i)
 			{
 				if ( XP < RankTresholds[i] ) break;
 			}
