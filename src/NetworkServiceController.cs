@@ -43,16 +43,16 @@ public class NetworkServiceController : MonoBehaviour
 	{
         if ( dirtyString.Contains("{") && dirtyString.Contains("}") )
         { 
-            int opnintcurly = dirtyString.IndexOf("{");
-            int endingcurly = (dirtyString.LastIndexOf("}") + 1);
-            if (endingcurly < dirtyString.Length)
-                dirtyString = dirtyString.Remove(endingcurly);
-            dirtyString = dirtyString.Substring(opnintcurly);
+            int openingCurly = dirtyString.IndexOf("{");
+            int endingCurly = (dirtyString.LastIndexOf("}") + 1);
+            if (endingCurly < dirtyString.Length)
+                dirtyString = dirtyString.Remove(endingCurly);
+            dirtyString = dirtyString.Substring(openingCurly);
         }            
         else if (dirtyString.Contains("ERROR"))
         { 
-            int opnintcurly = dirtyString.IndexOf("ERROR");
-            dirtyString = dirtyString.Substring(opnintcurly);
+            int errorStart = dirtyString.IndexOf("ERROR");
+            dirtyString = dirtyString.Substring(errorStart);
         }
 		return dirtyString;
 	}
@@ -174,7 +174,6 @@ public class NetworkServiceController : MonoBehaviour
 	
 	public void getAchievements(string user_token, ConnectionDelegate successDelegate = null, ConnectionDelegate failureDelegate = null)
 	{
-		string baseUrl 	= "https://api.arcadegame.example/API/";
 		string url 		= baseUrl+"getAchievements";
 		WWWForm form = new WWWForm();
 		form.AddField("user_token", user_token);
@@ -184,7 +183,6 @@ public class NetworkServiceController : MonoBehaviour
 	
 	public void getHighscore(string position, string entries, ConnectionDelegate successDelegate = null, ConnectionDelegate failureDelegate = null)
 	{
-		string baseUrl 	= "https://api.arcadegame.example/API/";
 		string url 		= baseUrl + "getHighscore";
 		WWWForm form = new WWWForm();
 		form.AddField("position", position);
@@ -215,7 +213,6 @@ public class NetworkServiceController : MonoBehaviour
 	
 	public void changePassword(string email, string password, ConnectionDelegate successDelegate = null, ConnectionDelegate failureDelegate = null)
 	{
-		string baseUrl 	= "https://api.arcadegame.example/API/";
 		string url 		= baseUrl + "changePassword";
 		WWWForm form = new WWWForm();
 		form.AddField("email", email);
@@ -257,10 +254,10 @@ public class NetworkServiceController : MonoBehaviour
        	byte[] data = enc.GetBytes(input);
        	MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
        	byte[] result = md5.ComputeHash(data);
-       	string r = String.Empty;
+       	string hex = String.Empty;
        	for( int i = 0; i < result.Length; i++) {
-         	r += Convert.ToString(result[i],16).PadLeft(2,'0');
+         	hex += Convert.ToString(result[i],16).PadLeft(2,'0');
        	}
-       	return r.PadLeft(32,'0');
+       	return hex.PadLeft(32,'0');
     }
 }
