@@ -203,11 +203,11 @@ public class UIAlertController : MonoBehaviour {
 
         // Title
         if (titleLocalize != null) {
-            var flag = !string.IsNullOrEmpty(titleKey);
+            var hasTitle = !string.IsNullOrEmpty(titleKey);
 
-            titleLocalize.gameObject.SetActive(flag);
+            titleLocalize.gameObject.SetActive(hasTitle);
 
-            if (flag) {
+            if (hasTitle) {
                 titleLocalize.key = titleKey;
                 titleLocalize.SendMessage("OnLocalize");
             }
@@ -215,11 +215,11 @@ public class UIAlertController : MonoBehaviour {
 
         // Message
         if (messageLocalize != null) {
-            var flag = !string.IsNullOrEmpty(messageKey);
+            var hasMessage = !string.IsNullOrEmpty(messageKey);
 
-            messageLocalize.gameObject.SetActive(flag);
+            messageLocalize.gameObject.SetActive(hasMessage);
 
-            if (flag) {
+            if (hasMessage) {
                 messageLocalize.key = messageKey;
                 messageLocalize.SendMessage("OnLocalize");
             }
@@ -229,25 +229,25 @@ public class UIAlertController : MonoBehaviour {
         if (buttonLocalize != null) {
             // With no explicit key the single button reads "popup_cancel" in ProgressView and
             // "popup_ok" otherwise.
-            var title = string.IsNullOrEmpty(buttonKey) ? (alertStyle == Style.ProgressView ? "popup_cancel" : "popup_ok") : buttonKey;
+            var key = string.IsNullOrEmpty(buttonKey) ? (alertStyle == Style.ProgressView ? "popup_cancel" : "popup_ok") : buttonKey;
 
-            buttonLocalize.key = title;
+            buttonLocalize.key = key;
             buttonLocalize.SendMessage("OnLocalize", SendMessageOptions.DontRequireReceiver);
         }
 
         // Buttons
         {
-            var flag = !string.IsNullOrEmpty(buttonOneKey);
+            var twoButtons = !string.IsNullOrEmpty(buttonOneKey);
 
             // This block does not check for null the way the sections above do. The single
             // button's parent and the pair's parents are shown alternately.
-            buttonLocalize.transform.parent.gameObject.SetActive(!flag);
+            buttonLocalize.transform.parent.gameObject.SetActive(!twoButtons);
 
-            buttonOneLocalize.transform.parent.gameObject.SetActive(flag);
-            buttonTwoLocalize.transform.parent.gameObject.SetActive(flag);
+            buttonOneLocalize.transform.parent.gameObject.SetActive(twoButtons);
+            buttonTwoLocalize.transform.parent.gameObject.SetActive(twoButtons);
 
             // In single-button mode the pair labels keep their old keys because they are hidden.
-            if (!flag) {
+            if (!twoButtons) {
                 return;
             }
 
@@ -268,9 +268,9 @@ public class UIAlertController : MonoBehaviour {
     /// finished fade-out.
     /// </summary>
     public void TweenAnimationDidFinished() {
-        var noti = showing ? AlertDidBecomeActiveNotification : AlertDidResignActiveNotification;
+        var notificationName = showing ? AlertDidBecomeActiveNotification : AlertDidResignActiveNotification;
 
-        NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, noti));
+        NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, notificationName));
 
         graphicRaycaster.enabled = showing;
     }
