@@ -232,8 +232,8 @@ public class UIMenuCoordinator : MonoBehaviour
         // The 0.3 second music fade matches the transition time passed to StartGame.
         if (musicFader != null) musicFader.Stop(0.3f);
         AchievementController.DefaultController.GameplayWillStart();
-        AppManager.GameModes iGameMode = (AppManager.GameModes)modeIndex;
-	    AppManager.DefaultManager.StartGame(iGameMode, false, 0.3f);
+        AppManager.GameModes gameMode = (AppManager.GameModes)modeIndex;
+	    AppManager.DefaultManager.StartGame(gameMode, false, 0.3f);
 	}
 	
 	/// <summary>
@@ -320,11 +320,11 @@ public class UIMenuCoordinator : MonoBehaviour
 	private int GetViewIndex(StateNames stateName)
 	{
 		// Linear search by name; if two entries share a name, the first one wins.
-		for(var iC=0;iC<uiViews.Length;iC++)
+		for(var i=0;i<uiViews.Length;i++)
 		{
-			if(uiViews[iC].name == stateName)
+			if(uiViews[i].name == stateName)
 			{
-				return iC;
+				return i;
 			}
 		}
 		
