@@ -300,7 +300,7 @@ public class UITableView : MonoBehaviour {
 		// The name carries the row number that the sibling sort below relies on.
 		cell.name = row.ToString();
 		onCellVisibilityChanged.Invoke(row, true);
-		chechkSiblingOrder();
+		CheckSiblingOrder();
 	}
 
 	/// <summary>
@@ -308,19 +308,19 @@ public class UITableView : MonoBehaviour {
 	/// therefore follow row order no matter where they were inserted. The padding names do not
 	/// parse and are left out.
 	/// </summary>
-	private void chechkSiblingOrder() {
+	private void CheckSiblingOrder() {
 		var childCount = this.mScrollRect.content.childCount;
-		List<Transform> cellsW = new List<Transform>();
+		List<Transform> cells = new List<Transform>();
 		for( int i=0; i<childCount; i++) {
 			var child = this.mScrollRect.content.GetChild(i);
 			int value;
 			if( int.TryParse(child.name, out value)) {
-				cellsW.Add(child);
+				cells.Add(child);
 			}
 		}
-		cellsW.Sort(CompareTransformIntegerName);
-		for( int i=0; i<cellsW.Count; i++) {
-			cellsW[i].SetSiblingIndex(i+1);
+		cells.Sort(CompareTransformIntegerName);
+		for( int i=0; i<cells.Count; i++) {
+			cells[i].SetSiblingIndex(i+1);
 		}
 	}
 
@@ -331,8 +331,7 @@ public class UITableView : MonoBehaviour {
 		int bValue;
 		int.TryParse(b.name, out bValue);
 
-		int result = aValue.CompareTo(bValue);
-		return result;
+		return aValue.CompareTo(bValue);
 
 	}
 	
@@ -410,14 +409,13 @@ public class UITableView : MonoBehaviour {
 		}
 
 		onCellVisibilityChanged.Invoke(rowIndex, false);
-		chechkSiblingOrder();
+		CheckSiblingOrder();
 	}
 	
 	private LayoutElement CreateEmptyPaddingElement(string name)
 	{
 		var paddingElement = new GameObject(name, new System.Type[]{ typeof(RectTransform), typeof(LayoutElement) });
-		var paddingLayoutElement = paddingElement.GetComponent< LayoutElement >();
-		return paddingLayoutElement;
+		return paddingElement.GetComponent< LayoutElement >();
 	}
 	
 	private int FindIndexOfRowAtY(float y)
