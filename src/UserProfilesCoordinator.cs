@@ -117,8 +117,8 @@ public class UserProfilesCoordinator : MonoBehaviour {
 		int count = PlayerPrefs.GetInt("UserProfilesCount");
 		
 		for (int i=0; i<count; i++) {
-			string jsonData = PlayerPrefs.GetString("UserProfile"+i);
-			UserProfile profile = UserProfile.Deserialize(jsonData);
+			string serializedProfile = PlayerPrefs.GetString("UserProfile"+i);
+			UserProfile profile = UserProfile.Deserialize(serializedProfile);
 			if (profile != null) {
 				userProfiles.Add(profile);
 			}
@@ -203,7 +203,7 @@ public class UserProfilesCoordinator : MonoBehaviour {
 			this.Notify(AutoLoginFailEvent);
 			return;
 		}else{
-			CurrentUser.Token = new_user_token.ToString();
+			CurrentUser.Token = new_user_token;
 		}
 		this.loggingInMail = "None";
 		this.loggingInName = "None";
@@ -395,7 +395,7 @@ public class UserProfilesCoordinator : MonoBehaviour {
 		}
 		
 		this.currentUserMail = loggingInMail;
-		this.userProfiles.Add(new UserProfile(loggingInMail, NetworkServiceController.EncryptMD5(loggingInPassword), loggingInName, user_token.ToString(), "None"));
+		this.userProfiles.Add(new UserProfile(loggingInMail, NetworkServiceController.EncryptMD5(loggingInPassword), loggingInName, user_token, "None"));
 		this.loggingInMail = "None";
 		this.loggingInName = "None";
 		
@@ -475,9 +475,9 @@ public class UserProfilesCoordinator : MonoBehaviour {
 		this.currentUserMail = loggingInMail;
 		// no stored profile for this mail yet, create a new one
 		if (CurrentUser == null) {
-			this.userProfiles.Add(new UserProfile(loggingInMail, NetworkServiceController.EncryptMD5(loggingInPassword), loggingInName, user_token.ToString(), "None"));
+			this.userProfiles.Add(new UserProfile(loggingInMail, NetworkServiceController.EncryptMD5(loggingInPassword), loggingInName, user_token, "None"));
 		}else{
-			CurrentUser.Token = user_token.ToString();
+			CurrentUser.Token = user_token;
 			CurrentUser.Password = NetworkServiceController.EncryptMD5(loggingInPassword);
 		}
 		this.loggingInMail = "None";
@@ -837,7 +837,7 @@ public class UserProfilesCoordinator : MonoBehaviour {
 		
 		List<JSONObject> jsons = highscore_snapshots.list;
 		foreach (JSONObject jsonTmp in jsons){
-			HighScoreSnapshot temp = new HighScoreSnapshot();
+			HighScoreSnapshot snapshot = new HighScoreSnapshot();
 			string userTmp = string.Empty;
 			string scoreTmp = "-1";
 			string positionTmp = "-1";
@@ -860,11 +860,11 @@ public class UserProfilesCoordinator : MonoBehaviour {
 				SaveDirtyUsers();
 			}
 			
-			temp.UserName = userTmp;
-			temp.Score = score;
-			temp.Position = position;
+			snapshot.UserName = userTmp;
+			snapshot.Score = score;
+			snapshot.Position = position;
 			
-			currentHighScores.Add(temp);
+			currentHighScores.Add(snapshot);
 		}
 		return true;
 	}
