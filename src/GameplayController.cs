@@ -210,9 +210,9 @@ public class GameplayController : MonoBehaviour
 
         // Freezing is only allowed in Survival, or in Shooter before any flying phase. Counters
         // start at -1, so the first Flying request brings the count to 0, still below 1.
-        bool check = gameMode == AppManager.GameModes.Survival || (gameMode == AppManager.GameModes.Shooter && playthroughFlyingPhaseTimes < 1);
+        bool canFreeze = gameMode == AppManager.GameModes.Survival || (gameMode == AppManager.GameModes.Shooter && playthroughFlyingPhaseTimes < 1);
 
-        if (check && onFreeze == false)
+        if (canFreeze && onFreeze == false)
         {
             onFreeze = true;
 
@@ -235,8 +235,7 @@ public class GameplayController : MonoBehaviour
         playthroughFlyingPhaseTimes = -1;
         playthroughRepairPhaseTimes = -1;
 
-        UserProfilesCoordinator coorinator = UserProfilesCoordinator.DefaultCoordinator;
-        UserProfile user = coorinator.CurrentUser;
+        UserProfile user = UserProfilesCoordinator.DefaultCoordinator.CurrentUser;
         if (user != null)
         {
             scoreController.ApplyRank(user.UserRank);
@@ -361,7 +360,7 @@ public class GameplayController : MonoBehaviour
                 {
                     // Only taps below validHeight of the screen height toggle the shield. With
                     // 0.88 on a 1000 pixel screen, y must be under 880.
-                    float height = (float)Screen.height * validHeight;
+                    float height = Screen.height * validHeight;
                     if (position.y < height)
                     {
                         shieldController.ToggleShieldMode();
@@ -372,7 +371,7 @@ public class GameplayController : MonoBehaviour
             {
                 // Taps on the left half fire blue bullets and taps on the right half fire red
                 // ones.
-                float width = (float)Screen.width * 0.5f;
+                float width = Screen.width * 0.5f;
                 ShootBullet(position.x < width);
             }
         }
@@ -513,7 +512,7 @@ public class GameplayController : MonoBehaviour
 
     private void ProcessSurvivalModeCollisions(EntityController controller)
     {
-        bool hasComparation = true;
+        bool isObstacle = true;
         EntityController.EnergyTypes type = controller.EnergyType;
         if (type == EntityController.EnergyTypes.SpeedBooster)
         {
@@ -533,14 +532,14 @@ public class GameplayController : MonoBehaviour
         {
             if (type != EntityController.EnergyTypes.Generic)
             {
-                bool mode = shieldController.IsPositiveMode;
+                bool isPositiveMode = shieldController.IsPositiveMode;
                 // A colored energy counts as an obstacle when it does not match the shield mode: a
                 // positive shield hits on TypeB, a negative shield on TypeA. Generic always
                 // collides.
-                hasComparation = mode && type == EntityController.EnergyTypes.TypeB || !mode && type == EntityController.EnergyTypes.TypeA;
+                isObstacle = isPositiveMode && type == EntityController.EnergyTypes.TypeB || !isPositiveMode && type == EntityController.EnergyTypes.TypeA;
             }
 
-            if (hasComparation)
+            if (isObstacle)
             {
                 bool isGeneric = type == EntityController.EnergyTypes.Generic;
 
