@@ -210,8 +210,7 @@ public class GamePhaseFlyingController: GamePhaseController
 
 			musicFader.Stop (phaseEndDuration);
 			
-			float delay = this.phaseEndDuration;
-			Invoke("ExecutePhaseChange", delay);
+			Invoke("ExecutePhaseChange", phaseEndDuration);
 		}
 	}
 

@@ -21,7 +21,7 @@ public class InputController : MonoBehaviour
             }
         }
 
-        TapRecognizer recognizer = gameObject.AddComponent<TapRecognizer>();
+        gameObject.AddComponent<TapRecognizer>();
     }
 
     /// <summary>
@@ -30,9 +30,6 @@ public class InputController : MonoBehaviour
     /// </summary>
     private void OnTap(TapGesture gesture)
     {
-        float x = gesture.Position.x;
-        float y = gesture.Position.y;
-
         GestureTapNotification notificationInfo = new GestureTapNotification(this, GestureOnTapNotification, gesture.Position);
         NotificationCenter.DefaultCenter.PublishNotification(notificationInfo);
     }

@@ -45,8 +45,7 @@ public class Logger : MonoBehaviour {
 		if (sharedInstance == null) {
 			// we are setting reference here for easy access
 			GameObject go = new GameObject("Logger");
-			Logger newObj = go.AddComponent<Logger>();
-			sharedInstance = newObj;
+			sharedInstance = go.AddComponent<Logger>();
 			
 			DontDestroyOnLoad(go);
 			
