@@ -38,7 +38,7 @@ public class UICollisionController : MonoBehaviour {
         if (image != null) {
             var entity = (EntityController)notification.Publisher;
             if (entity != null) {
-                var flag = true;
+                var showFlash = true;
 
                 var gameMode = AppManager.DefaultManager.CurrentGameMode;
 
@@ -51,12 +51,12 @@ public class UICollisionController : MonoBehaviour {
                     if (entityEnergyType != EntityController.EnergyTypes.Generic) {
                         var isPositiveMode = shield.IsPositiveMode;
 
-                        flag = ((isPositiveMode && entityEnergyType == EntityController.EnergyTypes.TypeB) ||
+                        showFlash = ((isPositiveMode && entityEnergyType == EntityController.EnergyTypes.TypeB) ||
                             (!isPositiveMode && entityEnergyType == EntityController.EnergyTypes.TypeA));
                     }
                 }
 
-                if (flag) {
+                if (showFlash) {
                     // Restarting stops an earlier flash so that its end cannot clear this one too
                     // soon.
                     StopCoroutine("PerformFlashFeedback");
