@@ -89,7 +89,7 @@ public class UIShieldController : MonoBehaviour
 		if( shieldController != null) {
 
 			var positiveMode = shieldController.IsPositiveMode;
-			var positiveModeActive = controller.ProtectionIsActive;
+			var protectionActive = controller.ProtectionIsActive;
 
 			// Survival mode shows only the positive/negative icons and Shooter mode shows only the
 			// shield on/off icons. Any other mode shows none of the four.
@@ -99,8 +99,8 @@ public class UIShieldController : MonoBehaviour
 			this.negativeIcon.enabled = !positiveMode && gameMode == AppManager.GameModes.Survival;
 			this.negativeIcon.color = Color.white;
 
-			this.shieldOnIcon.enabled = positiveModeActive && gameMode == AppManager.GameModes.Shooter;
-			this.shieldOffIcon.enabled = !positiveModeActive && gameMode == AppManager.GameModes.Shooter;
+			this.shieldOnIcon.enabled = protectionActive && gameMode == AppManager.GameModes.Shooter;
+			this.shieldOffIcon.enabled = !protectionActive && gameMode == AppManager.GameModes.Shooter;
 			
 			var color = config.GetShieldColor(positiveMode);
 			// In Shooter mode the shield colour is replaced: the protection colour while
