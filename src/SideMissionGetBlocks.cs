@@ -113,7 +113,7 @@ public class SideMissionGetBlocks : SideMission
 		
 		var gameplayController = GameplayController.SharedInstance;
 		
-		int count = gameplayController.FlyingBlocksSpawnedLastTime;
+		int blocksSpawned = gameplayController.FlyingBlocksSpawnedLastTime;
 		
 		float modifier = UnityEngine.Random.Range(percentageRange.x, percentageRange.y);
 		
@@ -128,16 +128,14 @@ public class SideMissionGetBlocks : SideMission
 			modifier *= 0.5f;
 		}
 		
-		targetCount = Mathf.Clamp(Mathf.CeilToInt(modifier * count), 2, int.MaxValue);
+		targetCount = Mathf.Clamp(Mathf.CeilToInt(modifier * blocksSpawned), 2, int.MaxValue);
 	}
 	
 	protected override void EvaluateReward()
 	{
 		var scoreController = GameplayController.SharedInstance.ScoreController;
-		var targetCount = GameplayController.SharedInstance.FlyingBlocksSpawnedLastTime;
 		
-		// This uses the field targetCount, not the local of the same name, so EvaluateTargetCount
-		// must run first.
+		// This uses targetCount, so EvaluateTargetCount must run first.
 		reward = scoreController.pointsFactor * this.targetCount * scoreController.ActualMultiplier * 50;
 		reward = Mathf.Clamp(reward, 0, 50000);
 		
