@@ -132,13 +132,13 @@ public class ShieldController : MonoBehaviour
 	{
 		if (this.allowPhaseChange)
 		{
-			float temp = this.shieldStatus + incrementUnitValue;
+			float newStatus = this.shieldStatus + incrementUnitValue;
 			
 			// A phase-change gain is thrown away whole when it would reach 1, not partly applied,
 			// and then nothing is published.
-			if (temp < 1.0f)
+			if (newStatus < 1.0f)
 			{
-				this.shieldStatus = temp;
+				this.shieldStatus = newStatus;
 				
 				var notification = new Notification(this, ActualShieldStatusDidChangeNotification);
 				NotificationCenter.DefaultCenter.PublishNotification(notification);
