@@ -134,9 +134,9 @@ public class UIMinigamesCoordinator : MonoBehaviour
     public void SetTimeValue(float newValue)
     {
         // Only the seconds component is shown, so 75.5 s displays as 15.50; minutes are dropped.
-        TimeSpan tempTime = TimeSpan.FromSeconds(newValue);
-        int displaySeconds = Mathf.RoundToInt(tempTime.Seconds);
-        int displayCentiseconds = Mathf.RoundToInt(tempTime.Milliseconds / 10f);
+        TimeSpan timeSpan = TimeSpan.FromSeconds(newValue);
+        int displaySeconds = Mathf.RoundToInt(timeSpan.Seconds);
+        int displayCentiseconds = Mathf.RoundToInt(timeSpan.Milliseconds / 10f);
         
         // Rounding milliseconds, e.g. 995 ms gives 100; subtracting 100 shows 00 but does not
         // carry into the seconds.
