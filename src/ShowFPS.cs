@@ -35,8 +35,7 @@ public class ShowFPS : MonoBehaviour {
 			dt -= invRate;
 		}
 
-		string format = System.String.Format("{0:F2} FPS",fps);
-		label.text = format;
+		label.text = System.String.Format("{0:F2} FPS",fps);
 	}
 
 	IEnumerator FPS() {
@@ -50,8 +49,7 @@ public class ShowFPS : MonoBehaviour {
 				dt -= invRate;
 			}
 			
-			string format = System.String.Format("{0:F2} FPS",fps);
-			label.text = format;
+			label.text = System.String.Format("{0:F2} FPS",fps);
 			
 			yield return new WaitForSeconds(0f);
 		}

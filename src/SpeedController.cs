@@ -202,8 +202,7 @@ public class SpeedController : MonoBehaviour
 	public bool CanSpawnBooster()
 	{
 		// False on the last stage, since a booster could not raise the speed any further.
-		bool result = this.actualStage < this.stagesCount - 1;
-		return result;
+		return this.actualStage < this.stagesCount - 1;
 	}
 	#endregion
 	

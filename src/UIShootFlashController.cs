@@ -45,8 +45,6 @@ public class UIShootFlashController : MonoBehaviour {
 			var bullet = (BulletController)notification.Publisher;
 			
 			if( bullet != null) {
-				var gameplayController = GameplayController.SharedInstance;
-				
 				EntityController.EnergyTypes type = bullet.EnergyType;
 				Color color = GameConfig.SharedInstance.GetColorForType(type);
 
