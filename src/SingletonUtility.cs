@@ -25,10 +25,10 @@ public static class SingletonUtility
         string path = PrefabFolder + prefabName;
         GameObject prefab = Resources.Load(path) as GameObject;
 
-        if (prefab == null) return (ComponentType)null;
+        if (prefab == null) return null;
         GameObject instanceGO = Object.Instantiate(prefab) as GameObject;
 
-        if (instanceGO == null) return (ComponentType)null;
+        if (instanceGO == null) return null;
         // Renaming drops the "(Clone)" suffix so later Find calls locate this instance.
         instanceGO.name = prefabName;
         Object.DontDestroyOnLoad(instanceGO); 
