@@ -49,14 +49,14 @@ public class MinigameAddNumbersController : MinigameController
         int sequenceIndex = 0;
         do
         {
-            int num = UnityEngine.Random.Range(0, buttons.Length);
-            if (!buttonsStatus[num])
+            int buttonIndex = UnityEngine.Random.Range(0, buttons.Length);
+            if (!buttonsStatus[buttonIndex])
             {
-                buttons[num].NumberValue = validSequence[sequenceIndex];
-                buttons[num].Show(true, duration);
+                buttons[buttonIndex].NumberValue = validSequence[sequenceIndex];
+                buttons[buttonIndex].Show(true, duration);
 
-                buttonsStatus[num] = true;
-                activatedIndexes[sequenceIndex] = num;
+                buttonsStatus[buttonIndex] = true;
+                activatedIndexes[sequenceIndex] = buttonIndex;
                 sequenceIndex++;
             }
         }
@@ -105,8 +105,8 @@ public class MinigameAddNumbersController : MinigameController
         if (button != null)
         {
             // Only the button holding the result completes; any other fails.
-            string name = (button.NumberValue == resultValue) ? MinigameCompletedNotification : MinigameFailedNotification;
-            NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, name));
+            string notificationName = (button.NumberValue == resultValue) ? MinigameCompletedNotification : MinigameFailedNotification;
+            NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, notificationName));
         }
     }
 
@@ -142,7 +142,7 @@ public class MinigameAddNumbersController : MinigameController
         do
         {
             int nextValue = UnityEngine.Random.Range(1, 100);
-            bool hasContains = true;
+            bool isNew = true;
 
             // Search for equal values and do not put this value in sequence.
             for (int i = 0; i < validSequence.Length; i++)
@@ -151,12 +151,12 @@ public class MinigameAddNumbersController : MinigameController
                 // are matched.
                 if (validSequence[i] == nextValue)
                 {
-                    hasContains = false;
+                    isNew = false;
                     break;
                 }
             }
 
-            if (hasContains)
+            if (isNew)
             {
                 validSequence[index] = nextValue;
                 index += 1;

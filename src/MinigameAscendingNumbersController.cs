@@ -49,14 +49,14 @@ public class MinigameAscendingNumbersController : MinigameController
         int sequenceIndex = 0;
         do
         {
-            int num = UnityEngine.Random.Range(0, buttons.Length);
-            if (!buttonsStatus[num])
+            int buttonIndex = UnityEngine.Random.Range(0, buttons.Length);
+            if (!buttonsStatus[buttonIndex])
             {
-                buttons[num].NumberValue = validSequence[sequenceIndex];
-                buttons[num].Show(true, duration);
+                buttons[buttonIndex].NumberValue = validSequence[sequenceIndex];
+                buttons[buttonIndex].Show(true, duration);
 
-                buttonsStatus[num] = true;
-                activatedIndexes[sequenceIndex] = num;
+                buttonsStatus[buttonIndex] = true;
+                activatedIndexes[sequenceIndex] = buttonIndex;
                 sequenceIndex++;
             }
         }
@@ -130,18 +130,18 @@ public class MinigameAscendingNumbersController : MinigameController
         do
         {
             int nextValue = UnityEngine.Random.Range(1, 100);
-            bool hasContains = true;
+            bool isNew = true;
 
             for (int i = 0; i < validSequence.Length; i++)
             {
                 if (validSequence[i] == nextValue)
                 {
-                    hasContains = false;
+                    isNew = false;
                     break;
                 }
             }
 
-            if (hasContains)
+            if (isNew)
             {
                 validSequence[index] = nextValue;
                 index += 1;

@@ -135,10 +135,10 @@ public class MinigameButton : MonoBehaviour
 
             groupComponent.alpha = 0.3f;
 
-            string name = PressedNotificationString();
-            if (String.IsNullOrEmpty(name) == false)
+            string notificationName = PressedNotificationString();
+            if (String.IsNullOrEmpty(notificationName) == false)
             {
-                NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, name));
+                NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, notificationName));
             }
         }
     }

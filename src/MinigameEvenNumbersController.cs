@@ -66,14 +66,14 @@ public class MinigameEvenNumbersController : MinigameController
 		// numbers land in shuffled positions.
 		do
 		{
-			int num = UnityEngine.Random.Range(0, buttonsLength);
-			if (!buttonsStatus[num])
+			int buttonIndex = UnityEngine.Random.Range(0, buttonsLength);
+			if (!buttonsStatus[buttonIndex])
 			{
-				buttons[num].NumberValue = validSequence[sequenceIndex];
-				buttons[num].Show(true, duration);
+				buttons[buttonIndex].NumberValue = validSequence[sequenceIndex];
+				buttons[buttonIndex].Show(true, duration);
 				
-				buttonsStatus[num] = true;
-				activatedIndexes[sequenceIndex] = num;
+				buttonsStatus[buttonIndex] = true;
+				activatedIndexes[sequenceIndex] = buttonIndex;
 				sequenceIndex++;
 				counter--;
 			}
@@ -94,8 +94,8 @@ public class MinigameEvenNumbersController : MinigameController
 		{
 			for (int index = 0; index < activatedIndexes.Length; index++)
 			{
-				int number =  activatedIndexes[index];
-				buttons[number].Hide(true, duration);
+				int buttonIndex =  activatedIndexes[index];
+				buttons[buttonIndex].Hide(true, duration);
 			}
 		}
 
@@ -129,9 +129,9 @@ public class MinigameEvenNumbersController : MinigameController
 
 		if (button != null)
 		{
-			int num = button.NumberValue;
+			int number = button.NumberValue;
 			// The low bit is set only for odd values, e.g. 37 & 1 = 1.
-			bool isOdd = ((num & 1) != 0);
+			bool isOdd = ((number & 1) != 0);
 			if (isOdd)
 			{
 				NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, MinigameController.MinigameFailedNotification));
@@ -161,12 +161,12 @@ public class MinigameEvenNumbersController : MinigameController
 		{
 			// Gives 1..99, because the upper bound of the int Range is exclusive. Since 0 is never
 			// drawn, the zero-filled slots never match in the duplicate scan.
-			int num = UnityEngine.Random.Range(1, 100);
+			int nextValue = UnityEngine.Random.Range(1, 100);
 
 			bool found = false;
 			for (int index = 0; index < validSequence.Length; index++)
 			{
-				if (validSequence[index] == num)
+				if (validSequence[index] == nextValue)
 				{
 					found = true;
 					break;
@@ -176,11 +176,11 @@ public class MinigameEvenNumbersController : MinigameController
 			if (!found)
 			{
 				// Add it to the sequence
-				validSequence[sequenceIndex] = num;
+				validSequence[sequenceIndex] = nextValue;
 				sequenceIndex++;
 
 				// Check if it's odd
-				bool isOdd = ((num & 1) != 0);
+				bool isOdd = ((nextValue & 1) != 0);
 				if (!isOdd)
 				{
 					evenNumbersCount++;

@@ -65,14 +65,14 @@ public class MinigameNumberOddOneOutController : MinigameController
 		int counter = sequenceLength;
 		do
 		{
-			int num = UnityEngine.Random.Range(0, buttonsLength);
-			if (!buttonsStatus[num])
+			int buttonIndex = UnityEngine.Random.Range(0, buttonsLength);
+			if (!buttonsStatus[buttonIndex])
 			{
-				buttons[num].NumberValue = validSequence[sequenceIndex];
-				buttons[num].Show(true, duration);
+				buttons[buttonIndex].NumberValue = validSequence[sequenceIndex];
+				buttons[buttonIndex].Show(true, duration);
 				
-				buttonsStatus[num] = true;
-				activatedIndexes[sequenceIndex] = num;
+				buttonsStatus[buttonIndex] = true;
+				activatedIndexes[sequenceIndex] = buttonIndex;
 				sequenceIndex++;
 				counter--;
 			}
@@ -92,8 +92,8 @@ public class MinigameNumberOddOneOutController : MinigameController
 		{
 			for (int index = 0; index < activatedIndexes.Length; index++)
 			{
-				int number =  activatedIndexes[index];
-				buttons[number].Hide(true, duration);
+				int buttonIndex =  activatedIndexes[index];
+				buttons[buttonIndex].Hide(true, duration);
 			}
 		}
 		
@@ -127,9 +127,9 @@ public class MinigameNumberOddOneOutController : MinigameController
 		
 		if (button != null)
 		{
-			int num = button.NumberValue;
+			int number = button.NumberValue;
 			// Matched by value. This works because CreateSequence keeps every value distinct.
-			if (num != referenceNumber)
+			if (number != referenceNumber)
 			{
 				NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, MinigameController.MinigameFailedNotification));
 			}
@@ -157,18 +157,18 @@ public class MinigameNumberOddOneOutController : MinigameController
 
 		do
 		{
-			int num = UnityEngine.Random.Range(1, 100);
-			bool numberIsOdd = ((num & 1) != 0);
+			int nextValue = UnityEngine.Random.Range(1, 100);
+			bool numberIsOdd = ((nextValue & 1) != 0);
 			// The XOR is false when both numbers share parity. In that case the number is shifted
 			// by one to flip it, e.g. reference 37 and draw 51 give 50.
 			if (!(referenceIsOdd ^ numberIsOdd))
 			{
-				num--;
+				nextValue--;
 				// Only a draw of 1 reaches 0 here. 98 keeps it even, which is the flipped parity
 				// needed when the reference is odd.
-				if (num <= 0)
+				if (nextValue <= 0)
 				{
-					num = 98;
+					nextValue = 98;
 				}
 			}
 
@@ -177,7 +177,7 @@ public class MinigameNumberOddOneOutController : MinigameController
 			bool found = false;
 			for (int index = 0; index < validSequence.Length; index++)
 			{
-				if (validSequence[index] == num)
+				if (validSequence[index] == nextValue)
 				{
 					found = true;
 					break;
@@ -187,7 +187,7 @@ public class MinigameNumberOddOneOutController : MinigameController
 			if (!found)
 			{
 				// Add it to the sequence
-				validSequence[sequenceIndex] = num;
+				validSequence[sequenceIndex] = nextValue;
 				sequenceIndex++;
 
 				counter--;
