@@ -59,18 +59,18 @@ public class BulletsManager : MonoBehaviour
 		// Setup is split across frames: the spawned bullet gets a frame before its type and spline
 		// are set, then another before it starts moving.
 		yield return null;
-		BulletController bulleController = bulletXform.GetComponent<BulletController>();
-		bulleController.SetupType (energyType);
-		bulleController.SetupSplineData();
+		BulletController bulletController = bulletXform.GetComponent<BulletController>();
+		bulletController.SetupType (energyType);
+		bulletController.SetupSplineData();
 		yield return null;
 		
 		// Shots always move at 2.5 times the player's current speed, starting from the player's
 		// alpha and roll.
 		float bulletSpeed = this.playerShapeFollow.speed * 2.5f;
-		bulleController.StartFollow(bulletSpeed, this.playerShapeFollow.Alpha, this.playerShapeFollow.rotate.z, this.bulletsPool);
+		bulletController.StartFollow(bulletSpeed, this.playerShapeFollow.Alpha, this.playerShapeFollow.rotate.z, this.bulletsPool);
 		
 		this.shootAudioSource.PlayOneShot(this.shootAudioClip);
 		
-		NotificationCenter.DefaultCenter.PublishNotification(new Notification(bulleController, PlayerHaShotBulletNotification));
+		NotificationCenter.DefaultCenter.PublishNotification(new Notification(bulletController, PlayerHaShotBulletNotification));
 	}
 }
