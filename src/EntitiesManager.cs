@@ -341,25 +341,25 @@ public class EntitiesManager : MonoBehaviour
 		int index = Random.Range(0, count);
 		if (index >=0 && index < count)
 		{
-			bool result = false;
-			bool saved = false;
-			bool wall = false;
+			bool spawnedBooster = false;
+			bool spawnedSpecial = false;
+			bool spawnedProtection = false;
 			
 			// Priority order: booster, then special, then protection, then an ordinary obstacle;
 			// the first success ends the attempt.
-			result = this.SpawnSpeedBooster(index, alpha, point);
+			spawnedBooster = this.SpawnSpeedBooster(index, alpha, point);
 			
-			if (!result)
+			if (!spawnedBooster)
 			{
-				saved = this.SpawnSpecialObstacle(index, alpha, point);
+				spawnedSpecial = this.SpawnSpecialObstacle(index, alpha, point);
 			}
 			
-			if (!result && !saved)
+			if (!spawnedBooster && !spawnedSpecial)
 			{
-				wall = this.SpawnProtectionObstacle(index, alpha, point);
+				spawnedProtection = this.SpawnProtectionObstacle(index, alpha, point);
 			}
 			
-			if (!result && !saved && !wall)
+			if (!spawnedBooster && !spawnedSpecial && !spawnedProtection)
 			{
 				if (this.SpawnObstacleWithIndex(index, alpha, point))
 				{
@@ -377,8 +377,7 @@ public class EntitiesManager : MonoBehaviour
 			return false;
 		}
 		
-		GameplayController gameControllerSI = GameplayController.SharedInstance;
-		SpeedController speedController = gameControllerSI.SpeedController;
+		SpeedController speedController = GameplayController.SharedInstance.SpeedController;
 		if (speedController != null && speedController.CanSpawnBooster() && !this.speedBoosterSpawned && this.lanesStatus[index].IsFree())
 		{
 			float delta = alpha - this.lanesStatus[index].alpha;
@@ -425,7 +424,7 @@ public class EntitiesManager : MonoBehaviour
 		
 		int random = Random.Range(0, 100);
 		// An odd roll in 0 to 99 gives a 50 percent chance.
-		bool shouldSpawn = (random & 0x01) == 0x01 ? true : false;
+		bool shouldSpawn = (random & 0x01) == 0x01;
 
 		if (shouldSpawn && this.lanesStatus[index].IsFree())
 		{
@@ -470,7 +469,7 @@ public class EntitiesManager : MonoBehaviour
 		}
 		
 		int random = Random.Range(0, 100);
-		bool shouldSpawn = (random & 0x01) == 0x01 ? true : false;
+		bool shouldSpawn = (random & 0x01) == 0x01;
 		
 		if (shouldSpawn && this.lanesStatus[index].IsFree())
 		{
