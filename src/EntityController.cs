@@ -76,12 +76,12 @@ public class EntityController : MonoBehaviour
 		trailMesh = trailObject.GetComponent<MeshFilter>().sharedMesh;
 		precomputedEdges = MeshExtrusion.BuildManifoldEdges(trailMesh);
 		
-		collectAudioSource = gameObject.AddComponent<AudioSource>() as AudioSource;
+		collectAudioSource = gameObject.AddComponent<AudioSource>();
 		collectAudioSource.playOnAwake = false;
 		collectAudioSource.priority = 50;	
 		collectAudioSource.clip = collectEffect;
 		
-		_audioSource = gameObject.AddComponent<AudioSource>() as AudioSource;
+		_audioSource = gameObject.AddComponent<AudioSource>();
 		_audioSource.playOnAwake = false;
 		_audioSource.priority = 50;			
 	}
@@ -102,24 +102,24 @@ public class EntityController : MonoBehaviour
 	/// </summary>
 	public bool Spawn(int lane, EnergyTypes type, int ordinal)
 	{
-		Matrix4x4[] result = null;
-		ExtruderController.SharedInstance.GetSnapshot(ref result);
-		if(result != null)
+		Matrix4x4[] matrices = null;
+		ExtruderController.SharedInstance.GetSnapshot(ref matrices);
+		if(matrices != null)
 		{
 			// Snapshot matrices are in world space; bringing them into this object's local space
 			// makes the extruded trail follow this transform.
-			Matrix4x4 inv = xform.worldToLocalMatrix;
-			for(int i = 0; i < result.Length; i++)
+			Matrix4x4 worldToLocal = xform.worldToLocalMatrix;
+			for(int i = 0; i < matrices.Length; i++)
 			{
-				result[i] = inv * result[i];
+				matrices[i] = worldToLocal * matrices[i];
 			}
-			MeshExtrusion.ExtrudeMesh(trailMesh, trailObject.GetComponent<MeshFilter>().mesh, result, precomputedEdges, false);
+			MeshExtrusion.ExtrudeMesh(trailMesh, trailObject.GetComponent<MeshFilter>().mesh, matrices, precomputedEdges, false);
 		
 			// The obstacle sits at the trail head, the last snapshot matrix; an empty snapshot
 			// array would index at -1 and throw.
-			int lastIndex = result.Length - 1;
-			obstacleMeshXform.position = MathUtils.ExtractTranslationFromMatrix(ref result[lastIndex]);
-			obstacleMeshXform.rotation = MathUtils.ExtractRotationFromMatrix(ref result[lastIndex]);
+			int lastIndex = matrices.Length - 1;
+			obstacleMeshXform.position = MathUtils.ExtractTranslationFromMatrix(ref matrices[lastIndex]);
+			obstacleMeshXform.rotation = MathUtils.ExtractRotationFromMatrix(ref matrices[lastIndex]);
 	
 			this.lane = lane;
 			this.energyType = type;
