@@ -158,7 +158,7 @@ public class GamePhaseFlyingCamera: MonoBehaviour
 		EntityController entity = (EntityController)notification.Publisher;
 		if (entity != null)
 		{
-			bool mainColorIsCompatible = true;
+			bool shouldShake = true;
 			float magnitudeFactor = 1.0f;
 
 			AppManager.GameModes gameMode = AppManager.DefaultManager.CurrentGameMode;
@@ -168,7 +168,7 @@ public class GamePhaseFlyingCamera: MonoBehaviour
 				if (entityType != EntityController.EnergyTypes.Generic)
 				{
 					bool isPositive = GameplayController.SharedInstance.ShieldController.IsPositiveMode;
-					mainColorIsCompatible = (isPositive && entityType == EntityController.EnergyTypes.TypeB) || (!isPositive && entityType == EntityController.EnergyTypes.TypeA);
+					shouldShake = (isPositive && entityType == EntityController.EnergyTypes.TypeB) || (!isPositive && entityType == EntityController.EnergyTypes.TypeA);
 				}
 			}
 			else if (gameMode == AppManager.GameModes.Shooter)
@@ -179,7 +179,7 @@ public class GamePhaseFlyingCamera: MonoBehaviour
 				}
 			}
 
-			StartShaking(mainColorIsCompatible, magnitudeFactor);
+			StartShaking(shouldShake, magnitudeFactor);
 		}	
 	}
 
@@ -234,14 +234,14 @@ public class GamePhaseFlyingCamera: MonoBehaviour
 	{
 		Perlin perlin = new Perlin ();
 		bool stop = false;
-		float alpha = 0.12f;
+		float radius = 0.12f;
 		float lerpTime = 0.9f;
 		float x = 0.5f;
 		float y = 0.5f;
 		
 		while(!stop)
 		{
-			Vector2 offset = UnityEngine.Random.insideUnitCircle * alpha;
+			Vector2 offset = UnityEngine.Random.insideUnitCircle * radius;
 			x = Mathf.Lerp(offset.x, x, lerpTime);
 			y = Mathf.Lerp(offset.y, y, lerpTime);
 
