@@ -17,14 +17,14 @@ public class Notification
 	// The "publisher" property. 
 	public Component Publisher { 
 		get { 
-			return (Component) this.publisher; 
+			return this.publisher; 
 		} 
 	} 
  
 	// The "name" property. 
 	public string Name { 
 		get { 
-			return (string) name; 
+			return name; 
 		} 
 	}
 }

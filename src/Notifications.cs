@@ -56,7 +56,7 @@ public class ExtruderControllerNotification : Notification
 	{
 		get
 		{
-			return (TrailSection)this.section;		
+			return this.section;		
 		}
 	}
 }
