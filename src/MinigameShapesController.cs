@@ -200,7 +200,7 @@ public class MinigameShapesController : MinigameController
 	void CreateSequence()
 	{
 		// How many types of shape are available
-		int shapesCount = 3;
+		int shapesCount = (int)MinigameShapesButton.Type.Count;
 		
 		// Pick a random reference shape
 		referenceShapeType = Random.Range(0, shapesCount);
