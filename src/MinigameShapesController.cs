@@ -194,8 +194,8 @@ public class MinigameShapesController : MinigameController
 	
 	/// <summary>
 	/// Builds validSequence so at least one entry is the reference shape, e.g. with reference 1:
-	/// [1,-1,1,-1,-1,1] becomes [1,0,1,2,1...] no, other slots get only non-reference shapes once
-	/// one reference exists.
+	/// [1,-1,1,-1,-1,1] can become [1,0,1,2,0,1], since other slots get only non-reference shapes
+	/// once one reference exists.
 	/// </summary>
 	void CreateSequence()
 	{
