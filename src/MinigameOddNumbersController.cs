@@ -61,14 +61,14 @@ public class MinigameOddNumbersController : MinigameController
 		int counter = sequenceLength;
 		do
 		{
-			int num = UnityEngine.Random.Range(0, buttonsLength);
-			if (!buttonsStatus[num])
+			int buttonIndex = UnityEngine.Random.Range(0, buttonsLength);
+			if (!buttonsStatus[buttonIndex])
 			{
-				buttons[num].NumberValue = validSequence[sequenceIndex];
-				buttons[num].Show(true, duration);
+				buttons[buttonIndex].NumberValue = validSequence[sequenceIndex];
+				buttons[buttonIndex].Show(true, duration);
 				
-				buttonsStatus[num] = true;
-				activatedIndexes[sequenceIndex] = num;
+				buttonsStatus[buttonIndex] = true;
+				activatedIndexes[sequenceIndex] = buttonIndex;
 				sequenceIndex++;
 				counter--;
 			}
@@ -88,8 +88,8 @@ public class MinigameOddNumbersController : MinigameController
 		{
 			for (int index = 0; index < activatedIndexes.Length; index++)
 			{
-				int number =  activatedIndexes[index];
-				buttons[number].Hide(true, duration);
+				int buttonIndex = activatedIndexes[index];
+				buttons[buttonIndex].Hide(true, duration);
 			}
 		}
 		

@@ -133,15 +133,15 @@ public class MinigameQTEController : MinigameController
 	private void	ActivateRandomButton()
 	{
 		// Only the first button is ever used.
-		int num = 0;
+		int buttonIndex = 0;
 		float x = UnityEngine.Random.Range(minimumDisplacement.x, maximumDisplacement.x);
 		float y = UnityEngine.Random.Range(minimumDisplacement.y, maximumDisplacement.y);
-		Vector3 initialPosition = buttonsInitialPosition[num];
+		Vector3 initialPosition = buttonsInitialPosition[buttonIndex];
 		// The offset is relative to the stored start, e.g. start (300, 200) with a draw of (-40,
 		// 75) gives (260, 275). z is kept.
 		Vector3 finalPosition = new Vector3(x + initialPosition.x, y + initialPosition.y, initialPosition.z);
-		buttons[num].transform.position = finalPosition;
-		buttons[num].Show(true, 0.3f);
+		buttons[buttonIndex].transform.position = finalPosition;
+		buttons[buttonIndex].Show(true, 0.3f);
 	}
 	#endregion
 }

@@ -97,8 +97,8 @@ public class	MinigameShapesColoredController : MinigameController
 		int counter = sequenceLength;
 		do
 		{
-			int num = Random.Range(0, buttonsLength);
-			if (!buttonsStatus[num])
+			int buttonIndex = Random.Range(0, buttonsLength);
+			if (!buttonsStatus[buttonIndex])
 			{
 				int shapeType = validSequence[sequenceIndex];
 				// Colour follows the type: every reference-type shape gets the primary colour, so
@@ -106,12 +106,12 @@ public class	MinigameShapesColoredController : MinigameController
 				Color shapeConfigurationColor = (shapeType == referenceShapeType)? referenceShapeColor : otherShapesColor;
 				MinigameShapesButton.Type shapeConfigurationType = (MinigameShapesButton.Type)validSequence[sequenceIndex];
 
-				buttons[num].ShapeColor = shapeConfigurationColor;
-				buttons[num].ShapeType = shapeConfigurationType;
-				buttons[num].Show(true, duration);
+				buttons[buttonIndex].ShapeColor = shapeConfigurationColor;
+				buttons[buttonIndex].ShapeType = shapeConfigurationType;
+				buttons[buttonIndex].Show(true, duration);
 				
-				buttonsStatus[num] = true;
-				activatedIndexes[sequenceIndex] = num;
+				buttonsStatus[buttonIndex] = true;
+				activatedIndexes[sequenceIndex] = buttonIndex;
 				sequenceIndex++;
 				counter--;
 			}
@@ -135,10 +135,10 @@ public class	MinigameShapesColoredController : MinigameController
 		{
 			for (int index = 0; index < activatedIndexes.Length; index++)
 			{
-				int number = activatedIndexes[index];
-				if (buttons[number] != null)
+				int buttonIndex = activatedIndexes[index];
+				if (buttons[buttonIndex] != null)
 				{
-					buttons[number].Hide(true, duration);
+					buttons[buttonIndex].Hide(true, duration);
 				}
 			}
 		}

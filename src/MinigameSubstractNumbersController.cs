@@ -54,14 +54,14 @@ public class MinigameSubstractNumbersController : MinigameController
 		int sequenceIndex = 0;
 		do
 		{
-			int num = Random.Range(0, buttons.Length);
-			if (!buttonsStatus[num])
+			int buttonIndex = Random.Range(0, buttons.Length);
+			if (!buttonsStatus[buttonIndex])
 			{
-				buttons[num].NumberValue = validSequence[sequenceIndex];
-				buttons[num].Show(true, duration);
+				buttons[buttonIndex].NumberValue = validSequence[sequenceIndex];
+				buttons[buttonIndex].Show(true, duration);
 				
-				buttonsStatus[num] = true;
-				activatedIndexes[sequenceIndex] = num;
+				buttonsStatus[buttonIndex] = true;
+				activatedIndexes[sequenceIndex] = buttonIndex;
 				sequenceIndex++;
 			}
 		} while (sequenceIndex < sequenceLength);
