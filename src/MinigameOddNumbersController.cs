@@ -123,8 +123,8 @@ public class MinigameOddNumbersController : MinigameController
 		
 		if (button != null)
 		{
-			int num = button.NumberValue;
-			bool isEven = ((num & 1) == 0);
+			int number = button.NumberValue;
+			bool isEven = ((number & 1) == 0);
 			if (isEven)
 			{
 				NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, MinigameController.MinigameFailedNotification));
@@ -153,12 +153,12 @@ public class MinigameOddNumbersController : MinigameController
 		do
 		{
 			// 1..99, so the zero-initialised slots never count as duplicates.
-			int num = UnityEngine.Random.Range(1, 100);
+			int nextValue = UnityEngine.Random.Range(1, 100);
 			
 			bool found = false;
 			for (int index = 0; index < validSequence.Length; index++)
 			{
-				if (validSequence[index] == num)
+				if (validSequence[index] == nextValue)
 				{
 					found = true;
 					break;
@@ -168,11 +168,11 @@ public class MinigameOddNumbersController : MinigameController
 			if (!found)
 			{
 				// Add it to the sequence
-				validSequence[sequenceIndex] = num;
+				validSequence[sequenceIndex] = nextValue;
 				sequenceIndex++;
 				
 				// Check if it's odd
-				bool isOdd = ((num & 1) != 0);
+				bool isOdd = ((nextValue & 1) != 0);
 				if (isOdd)
 				{
 					oddNumbersCount++;

@@ -112,8 +112,8 @@ public class MinigameSubstractNumbersController : MinigameController
 		if (button != null)
 		{
 			// Only the button holding the result completes; any other fails
-			string name = (button.NumberValue == resultValue) ? MinigameCompletedNotification : MinigameFailedNotification;
-			NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, name));
+			string notificationName = (button.NumberValue == resultValue) ? MinigameCompletedNotification : MinigameFailedNotification;
+			NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, notificationName));
 		}
 	}
 	
@@ -153,7 +153,7 @@ public class MinigameSubstractNumbersController : MinigameController
 		do
 		{ 
 			// Get a random number
-			int n = Random.Range(1, 100);
+			int nextValue = Random.Range(1, 100);
 			
 			// Determine if the value exists in the sequence
 			bool exists = false;
@@ -162,7 +162,7 @@ public class MinigameSubstractNumbersController : MinigameController
 			for (int i = 0; i < validSequence.Length; i++)
 			{
 				// Check
-				if (validSequence[i] == n)
+				if (validSequence[i] == nextValue)
 				{
 					exists = true;
 					break;
@@ -172,7 +172,7 @@ public class MinigameSubstractNumbersController : MinigameController
 			// If the number is unique, use it
 			if (!exists)
 			{
-				validSequence[validSequenceCount] = n;
+				validSequence[validSequenceCount] = nextValue;
 				validSequenceCount++;
 				sequenceIndex--;
 			}
