@@ -174,8 +174,7 @@ public class	MinigameShapesColoredController : MinigameController
 		if (button != null)
 		{
 			MinigameShapesButton.Type shapeType = button.ShapeType;
-			int num = (int)shapeType;
-			if (num != referenceShapeType)
+			if ((int)shapeType != referenceShapeType)
 			{
 				NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, MinigameController.MinigameFailedNotification));
 			}

@@ -182,8 +182,7 @@ public class MinigamesCoordinator : MonoBehaviour
 		// before lights go off.
 		if (initialShieldStatus < 1)
 		{
-			float finalValue = restoredShieldValue;
-			bool restored = (finalValue > 0);
+			bool restored = (restoredShieldValue > 0);
 			float difference = shieldController.ActualShieldStatus - initialShieldStatus;
 			// Shown as a whole percentage, e.g. 0.4 to 0.65 gives 25.
 			float diferencePercent = Mathf.Round(difference * 100);

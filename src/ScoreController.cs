@@ -85,8 +85,7 @@ public class ScoreController : MonoBehaviour
 			this.points = 999999999;
 		}
 		
-		var notification = new Notification(this, ActualPointsValueDidChangeNotification);
-		NotificationCenter.DefaultCenter.PublishNotification(notification);
+		NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, ActualPointsValueDidChangeNotification));
 	}
 	
 	public void IncreaseMultiplier(int incrementValue)
@@ -108,8 +107,7 @@ public class ScoreController : MonoBehaviour
 			this.multiplierStatus -= 1.0f;
 		}
 		
-		var notification = new Notification(this, ActualMultiplierValueDidChangeNotification);
-		NotificationCenter.DefaultCenter.PublishNotification(notification);
+		NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, ActualMultiplierValueDidChangeNotification));
 	}
 	
 	public void PopMultiplier(bool isGenericObstacles)
@@ -128,8 +126,7 @@ public class ScoreController : MonoBehaviour
 		
 		ClampValue();
 		
-		var notification = new Notification(this, ActualMultiplierValueDidChangeNotification);
-		NotificationCenter.DefaultCenter.PublishNotification(notification);
+		NotificationCenter.DefaultCenter.PublishNotification(new Notification(this, ActualMultiplierValueDidChangeNotification));
 	}
 	
 	/// <summary>
