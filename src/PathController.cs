@@ -153,10 +153,10 @@ public class PathController : MonoBehaviour
 		for (int i = pivotKnotIndex; i < lastKnot; i++)
 		{
 			// current knot
-			MegaKnot p1 = spline.knots[i];
+			MegaKnot knot = spline.knots[i];
 			
 			// Get length of current spline point
-			float length = p1.length - pivotLength;
+			float length = knot.length - pivotLength;
 	
 			// Work out in percent where along the path we are
 			float per = length / totalLength;
@@ -169,8 +169,8 @@ public class PathController : MonoBehaviour
 			float siny = Mathf.Sin(periodY * Mathf.Deg2Rad * angle) * amplitudeY;
 			
 			// Update the current knot position
-			p1.p.x += sinx;
-			p1.p.y += siny;
+			knot.p.x += sinx;
+			knot.p.y += siny;
 		}
 			
 		// Re smooth vectors

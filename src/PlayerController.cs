@@ -33,7 +33,7 @@ public class PlayerController : MonoBehaviour
 		get { return shootingEnable; }
 	}
 	
-	private float filterConstant2;
+	private float filterComplement;
 	
 	public void Awake ()
 	{
@@ -47,7 +47,7 @@ public class PlayerController : MonoBehaviour
 	{
 		tiltAngle = followController.rotate.z;
 		// Cached complement of the filter weight; the two sum to 1 for an exponential smoothing.
-		filterConstant2 = (1.0f - filterConstant);
+		filterComplement = (1.0f - filterConstant);
 		inputEnabled = false;
 		shootingEnable = false;
 	}
@@ -56,7 +56,7 @@ public class PlayerController : MonoBehaviour
 	{
 		if (followController.enabled && inputEnabled)
 		{
-			Vector3 s = lowpass();
+			Vector3 filteredAcceleration = lowpass();
 			float axis = Input.GetAxis("Horizontal");
 	        
 			if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
@@ -64,11 +64,11 @@ public class PlayerController : MonoBehaviour
 				axis = 0.0f;
 				// Tilts inside the dead zone are ignored so the craft does not drift when held
 				// level.
-				if (s.x <= -deadZoneThreshold || s.x >= deadZoneThreshold)
+				if (filteredAcceleration.x <= -deadZoneThreshold || filteredAcceleration.x >= deadZoneThreshold)
 				{
 					// maxThreshold maps tilt to full steering, e.g. 0.165 gives axis 0.5; beyond
 					// 0.33 it clamps to 1.
-					axis = Mathf.Clamp(s.x / maxThreshold, -1.0f, 1.0f);
+					axis = Mathf.Clamp(filteredAcceleration.x / maxThreshold, -1.0f, 1.0f);
 				}
 			}
 			 
@@ -113,9 +113,9 @@ public class PlayerController : MonoBehaviour
 		Vector3 accl = Input.acceleration;
 		// Each frame keeps 90% of the old value and adds 10% of the new reading with the default
 		// 0.1.
-		lowPassValue.x = (accl.x * filterConstant) + (filterConstant2 * lowPassValue.x);
-		lowPassValue.y = (accl.y * filterConstant) + (filterConstant2 * lowPassValue.y);
-		lowPassValue.z = (accl.z * filterConstant) + (filterConstant2 * lowPassValue.z);
+		lowPassValue.x = (accl.x * filterConstant) + (filterComplement * lowPassValue.x);
+		lowPassValue.y = (accl.y * filterConstant) + (filterComplement * lowPassValue.y);
+		lowPassValue.z = (accl.z * filterConstant) + (filterComplement * lowPassValue.z);
 		return lowPassValue;
 	}
 }
